@@ -1,0 +1,55 @@
+using bridenex.obnera.core.executer;
+using bridenex.obnera.core.messages;
+using bridenex.obnera.core.Variables.Planners;
+using bridenex.obnera.core.variables;
+using bridenex.obnera.core.variables.array;
+using bridenex.obnera.core.variables.tuple;
+using bridenex.obnera.core.events;
+using bridenex.obnera.interfaces;
+using bridenex.obnera.plugins;
+
+namespace bridenex.obnera.core.commands
+{
+    /// <summary>
+    /// Conditional: when the condition is false it jumps to instPointer, otherwise execution falls
+    /// through into the if body.
+    /// </summary>
+    public class CMDIf : Command
+    {
+        /// <summary>
+        /// -1 means the else or end target has not been set yet.
+        /// </summary>
+        private int instPointer = -1;
+        private Plan decider = null;
+
+        public CMDIf(Plan decider)
+        {
+            name = "if";
+            this.decider = decider;
+        }
+
+        public bool isGotoSet()
+        {
+            return instPointer != -1;
+        }
+        
+        public void setGoto(int instPointer)
+        {
+            this.instPointer = instPointer;
+        }
+
+        public override void execute(Executor exec)
+        {
+            OBoolean c = new OBoolean();
+            c.set(decider.retrieveVariable(exec));
+            // The jump happens only on false; a true condition just continues with the next
+            // instruction.
+            if (!c.get()) exec.setInstructionPoint(instPointer);
+        }
+
+        public override string getDesc(Executor exec)
+        {
+            return "if (else >#" + instPointer + ")";
+        }
+    }
+}

@@ -1,0 +1,186 @@
+using System;
+using System.IO.Ports;
+using System.Threading;
+using System.Diagnostics;
+using SerialDriver = System.IO.Ports.SerialPort;
+
+namespace bridenex.obnera.serialtools {
+	public class SerialPort : SerialPortCommon {
+		public SerialPort() {
+			serialPort1 = new SerialDriver();
+		}
+
+		private SerialDriver serialPort1;
+		/// <summary>
+		/// This field is separate from the base autoFlush; setAutoFlush here hides the base method,
+		/// and only this flag triggers a flush inside write.
+		/// </summary>
+		private bool autoflush = false;
+		/// <summary>
+		/// Outgoing bytes collect here and are sent on flush or when all 512 slots are full.
+		/// </summary>
+		private byte[] sendBuffer = new byte[ 512 ];
+		private int sendBufferLen = 0;
+		private Thread rxThread = null;
+		private int mMustQuit = 0;
+
+		public void setAutoFlush(bool flush) { autoflush = flush; }
+		public override void setBaud( int baud ) { serialPort1.BaudRate = baud; }
+		protected override void internalSetPort( string port ) {
+			serialPort1.PortName = port;
+			// Writes give up after 500 ms instead of blocking indefinitely on a stalled line.
+			serialPort1.WriteTimeout = 500;
+		}
+		public override void setStopBits( float sb ) {
+			if( sb ==0 )
+				serialPort1.StopBits = StopBits.None;
+			else if( sb == 1 )
+				serialPort1.StopBits = StopBits.One;
+			else if( sb == 1.5 )
+				serialPort1.StopBits = StopBits.OnePointFive;
+			else if( sb == 2 )
+				serialPort1.StopBits = StopBits.Two;
+			else
+				throw new Exception("Invalid number of stopbits " + sb + " (Possible Values: 0, 1, 1.5, 2)");
+		}
+		public override void setDataBits( int db ) { 
+			serialPort1.DataBits = db;
+		}
+		public override void setParity( string par ) { 
+			string tmp = par.ToLower();
+			if( "even".Equals(tmp) )
+				serialPort1.Parity = Parity.Even;
+			else if( "mark".Equals(tmp) )
+				serialPort1.Parity = Parity.Mark;
+			else if( "none".Equals(tmp) )
+				serialPort1.Parity = Parity.None;
+			else if( "odd".Equals(tmp) )
+				serialPort1.Parity = Parity.Odd;
+			else if( "space".Equals(tmp) )
+				serialPort1.Parity = Parity.Space;
+			else
+				throw new Exception("Invalid parity setting '"+par+"'. (Possible values are even, mark, none, odd, space)");
+		}
+		public override void setHandshake( string hs ) { 
+			string tmp = hs.ToLower();
+			if( "none".Equals(tmp) )
+				serialPort1.Handshake = Handshake.None;
+			else if( "rts".Equals(tmp) )
+				serialPort1.Handshake = Handshake.RequestToSend;
+			else if( "xonxoff".Equals(tmp) )
+				serialPort1.Handshake = Handshake.XOnXOff;
+			else if( "both".Equals(tmp) )
+				serialPort1.Handshake = Handshake.RequestToSendXOnXOff;
+			else
+				throw new Exception("Invalid handshake setting '"+hs+"'. (Possible values are none, rts, both, xonxoff)" );
+		}
+
+		#region open/close
+
+		protected override void checkPort() {
+			if( serialPort1 == null )
+				throw new Exception("Serial Port not initialized.");
+		}
+
+		public override void write( byte[] data, int start, int length ) {
+			for( int idx=start ; idx<start+length ; idx++ ) {
+				sendBuffer[sendBufferLen] = data[idx];
+				sendBufferLen++;
+				if( sendBufferLen == sendBuffer.Length )
+					flush();
+			}
+			if( autoflush )
+				flush();
+		}
+
+		public override bool isOpen() {
+			return serialPort1.IsOpen;
+		}
+
+		/// <summary>
+		/// Writes directly through the driver, bypassing sendBuffer and this class's newLine
+		/// setting.
+		/// </summary>
+		public override void writeLine( string str ) {
+			serialPort1.WriteLine( str );
+		}
+
+		public override void open() {
+			try {
+				serialPort1.Open();
+				startThread();
+			}
+			catch( Exception ex ) {
+				throw new Exception("Error opening comport "+serialPort1.PortName, ex);
+			}
+		}
+
+		/// <summary>
+		/// The receive thread is joined first so it stops reading; the driver close then runs on
+		/// its own thread and this call returns without waiting for it.
+		/// </summary>
+		public override void close() {
+			stopThread();
+			System.Threading.Thread closeThread = new Thread( new ThreadStart(this.doTheActualClose) );
+			closeThread.Start();
+		}
+
+		private void doTheActualClose() {
+			if( serialPort1 != null )
+				serialPort1.Close();
+		}
+
+		public override void flush() {
+			if( sendBufferLen == 0 )
+				return;
+			serialPort1.Write( sendBuffer, 0, sendBufferLen );
+			serialPort1.BaseStream.Flush();
+			sendBufferLen = 0;
+		}
+		#endregion open/close
+
+		#region receive thread
+		protected void startThread() {
+			if( rxThread != null )
+				throw new Exception("Thread already running.");
+			rxThread = new Thread(new ThreadStart(receiveThreadFunction));
+			rxThread.Name="SocketReceivePoller";
+			rxThread.Start();
+		}
+
+		protected void stopThread() {
+			// Setting the flag and joining makes the loop exit; the flag is reset so the port can
+			// be opened again.
+			Interlocked.Exchange( ref mMustQuit, 1 );
+			if( rxThread != null )
+				rxThread.Join();
+			rxThread = null;
+			mMustQuit = 0;
+		}
+
+		/// <summary>
+		/// Polls BytesToRead every 25 ms; any exception ends the thread after logging the stack
+		/// trace.
+		/// </summary>
+		protected virtual void receiveThreadFunction() {
+			try {
+				while( mMustQuit == 0 
+					&& programIsRunning() ) {
+					int len = serialPort1.BytesToRead;
+					if( len != 0 ) {
+						byte [] data = new byte[len];
+						serialPort1.Read( data, 0, len );
+						handleReceivedData(data);
+					}
+					else {
+						Thread.Sleep( 25 );
+					}
+				}
+			}
+			catch( Exception ex ) {
+				Debug.WriteLine(ex.StackTrace);
+			}
+		}
+		#endregion
+	}
+}

@@ -1,0 +1,20 @@
+using System;
+
+namespace bridenex.obnera.serialtools {
+	public abstract class SerialPortCommon : SerialRoot {
+		public virtual void setPort( string port ) {
+			string x = port;
+			// A trailing colon is stripped, so "COM1:" becomes "COM1".
+			if (x.EndsWith(":")) x = x.Substring(0,x.Length-1);
+			internalSetPort(x);
+		}
+		public abstract void setBaud(int baud);
+		protected abstract void internalSetPort( string port );
+		public abstract void setStopBits( float sb );
+		public abstract void setDataBits( int db );
+		public abstract void setParity( string par );
+		public abstract void setHandshake( string hs );
+
+		protected SerialPortCommon() {}
+	}
+}
