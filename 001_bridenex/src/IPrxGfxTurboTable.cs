@@ -1,6 +1,6 @@
 using System;
-using bridenex.obnera.plugins;
-using bridenex.obnera.decoupler;
+using bridenex.olcus.plugins;
+using bridenex.olcus.decoupler;
 
 /// <summary>
 /// Proxy that forwards each call to a GfxTurboTable through DecouplerManager.relInvoke, so callers
@@ -8,9 +8,9 @@ using bridenex.obnera.decoupler;
 /// </summary>
 public class IPrxGfxTurboTable
 {
-    private bridenex.obnera.core.GfxTurboTable target = null;
+    private bridenex.olcus.core.GfxTurboTable target = null;
 
-    public IPrxGfxTurboTable(bridenex.obnera.core.GfxTurboTable targetObj)
+    public IPrxGfxTurboTable(bridenex.olcus.core.GfxTurboTable targetObj)
     {
         target = targetObj;
     }
@@ -23,7 +23,7 @@ public class IPrxGfxTurboTable
         dc.obj = target;
         // The method is looked up by name and parameter types, so renaming or changing the
         // signature on GfxTurboTable breaks this call at run time, not at compile time.
-        dc.method = typeof(bridenex.obnera.core.GfxTurboTable).GetMethod("setTitle", new Type[] { typeof(string) });
+        dc.method = typeof(bridenex.olcus.core.GfxTurboTable).GetMethod("setTitle", new Type[] { typeof(string) });
         dc.parms = parms;
         DecouplerManager.relInvoke(dc);
     }
@@ -33,7 +33,7 @@ public class IPrxGfxTurboTable
         object[] parms = new object[0];
         DecoupCall dc = new DecoupCall();
         dc.obj = target;
-        dc.method = typeof(bridenex.obnera.core.GfxTurboTable).GetMethod("showYourself", new Type[] { });
+        dc.method = typeof(bridenex.olcus.core.GfxTurboTable).GetMethod("showYourself", new Type[] { });
         dc.parms = parms;
         DecouplerManager.relInvoke(dc);
     }
@@ -43,7 +43,7 @@ public class IPrxGfxTurboTable
         object[] parms = new object[0];
         DecoupCall dc = new DecoupCall();
         dc.obj = target;
-        dc.method = typeof(bridenex.obnera.core.GfxTurboTable).GetMethod("clear", new Type[] { });
+        dc.method = typeof(bridenex.olcus.core.GfxTurboTable).GetMethod("clear", new Type[] { });
         dc.parms = parms;
         DecouplerManager.relInvoke(dc);
     }
@@ -53,7 +53,7 @@ public class IPrxGfxTurboTable
         object[] parms = new object[0];
         DecoupCall dc = new DecoupCall();
         dc.obj = target;
-        dc.method = typeof(bridenex.obnera.core.GfxTurboTable).GetMethod("kill", new Type[] { });
+        dc.method = typeof(bridenex.olcus.core.GfxTurboTable).GetMethod("kill", new Type[] { });
         dc.parms = parms;
         DecouplerManager.relInvoke(dc);
     }
@@ -67,7 +67,7 @@ public class IPrxGfxTurboTable
         object[] parms = new object[0];
         DecoupCall dc = new DecoupCall();
         dc.obj = target;
-        dc.method = typeof(bridenex.obnera.core.GfxTurboTable).GetMethod("myIsDisposed", new Type[] { });
+        dc.method = typeof(bridenex.olcus.core.GfxTurboTable).GetMethod("myIsDisposed", new Type[] { });
         dc.parms = parms;
         return (bool)DecouplerManager.relInvoke(dc);
     }
@@ -78,7 +78,7 @@ public class IPrxGfxTurboTable
         parms[0] = mode;
         DecoupCall dc = new DecoupCall();
         dc.obj = target;
-        dc.method = typeof(bridenex.obnera.core.GfxTurboTable).GetMethod("setDockMode", new Type[] { typeof(bool) });
+        dc.method = typeof(bridenex.olcus.core.GfxTurboTable).GetMethod("setDockMode", new Type[] { typeof(bool) });
         dc.parms = parms;
         DecouplerManager.relInvoke(dc);
     }
@@ -94,7 +94,7 @@ public class IPrxGfxTurboTable
         parms[1] = intervals;
         DecoupCall dc = new DecoupCall();
         dc.obj = target;
-        dc.method = typeof(bridenex.obnera.core.GfxTurboTable).GetMethod("activateAutoSave", new Type[] { typeof(string), typeof(int) });
+        dc.method = typeof(bridenex.olcus.core.GfxTurboTable).GetMethod("activateAutoSave", new Type[] { typeof(string), typeof(int) });
         dc.parms = parms;
         DecouplerManager.relInvoke(dc);
     }
@@ -104,7 +104,7 @@ public class IPrxGfxTurboTable
         object[] parms = new object[0];
         DecoupCall dc = new DecoupCall();
         dc.obj = target;
-        dc.method = typeof(bridenex.obnera.core.GfxTurboTable).GetMethod("deactivateAutoSave", new Type[] { });
+        dc.method = typeof(bridenex.olcus.core.GfxTurboTable).GetMethod("deactivateAutoSave", new Type[] { });
         dc.parms = parms;
         DecouplerManager.relInvoke(dc);
     }

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using bridenex.olcus.tools;
 using bridenex.olcus.decoupler;
 
 /// <summary>

@@ -1,7 +1,7 @@
 using System;
 using System.Reflection;
 
-namespace bridenex.obnera.decoupler
+namespace bridenex.olcus.decoupler
 {
     /// <summary>
     /// Holds one reflective call: target, method and arguments are set by the caller, and the

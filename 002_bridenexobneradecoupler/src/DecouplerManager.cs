@@ -1,6 +1,6 @@
 using System.Windows.Forms;
 
-namespace bridenex.obnera.decoupler
+namespace bridenex.olcus.decoupler
 {
     public class DecouplerManager
     {

@@ -5,7 +5,7 @@ using System.Text;
 using System.Threading;
 using System.Collections;
 
-namespace bridenex.obnera.serialtools {
+namespace bridenex.olcus.serialtools {
 	public abstract class CommonSocket : SerialRoot {
 		public CommonSocket() {
 			// Sockets decode text with code page 437 so every byte value maps to one character.

@@ -1,4 +1,4 @@
-namespace bridenex.obnera.serialtools {
+namespace bridenex.olcus.serialtools {
 	/// <summary>
 	/// Display used by the simulated port and socket to show written data and FIFO content.
 	/// </summary>

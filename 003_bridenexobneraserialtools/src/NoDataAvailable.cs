@@ -1,6 +1,6 @@
 using System;
 
-namespace bridenex.obnera.serialtools {
+namespace bridenex.olcus.serialtools {
 	/// <summary>
 	/// This is an Exception indicating that no data is avaiable in the read FIFO
 	/// </summary>

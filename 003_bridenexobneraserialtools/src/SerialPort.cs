@@ -4,7 +4,7 @@ using System.Threading;
 using System.Diagnostics;
 using SerialDriver = System.IO.Ports.SerialPort;
 
-namespace bridenex.obnera.serialtools {
+namespace bridenex.olcus.serialtools {
 	public class SerialPort : SerialPortCommon {
 		public SerialPort() {
 			serialPort1 = new SerialDriver();

@@ -1,6 +1,6 @@
 using System;
 
-namespace bridenex.obnera.serialtools {
+namespace bridenex.olcus.serialtools {
 	public abstract class SerialPortCommon : SerialRoot {
 		public virtual void setPort( string port ) {
 			string x = port;

@@ -1,6 +1,6 @@
 using System;
 
-namespace bridenex.obnera.serialtools {
+namespace bridenex.olcus.serialtools {
 	/// <summary>
 	/// Port that shows written data and FIFO content on an IDlgSimSerial display instead of real
 	/// hardware.

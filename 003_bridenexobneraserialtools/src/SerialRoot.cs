@@ -3,7 +3,7 @@ using System.Text;
 using System.Threading;
 using System.Collections;
 
-namespace bridenex.obnera.serialtools {
+namespace bridenex.olcus.serialtools {
 	/// <summary>
 	/// This class implements most serial method and adds receive and event capabilities
 	/// </summary>

@@ -3,7 +3,7 @@ using System.Net.Sockets;
 using System.Threading;
 using System.Text;
 
-namespace bridenex.obnera.serialtools {
+namespace bridenex.olcus.serialtools {
 	/// <summary>
 	/// Accepts one client at a time; further connections get a message and are closed.
 	/// </summary>

@@ -1,7 +1,7 @@
 using System;
 using System.Net.Sockets;
 
-namespace bridenex.obnera.serialtools {
+namespace bridenex.olcus.serialtools {
 	/// <summary>
 	/// TCP client that connects on open and starts the receive thread.
 	/// </summary>

@@ -1,6 +1,6 @@
 using System.Net.Sockets;
 
-namespace bridenex.obnera.serialtools {
+namespace bridenex.olcus.serialtools {
 	public class SocketSim : CommonSocket {
 		public SocketSim() {
 		}

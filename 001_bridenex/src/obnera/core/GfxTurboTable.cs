@@ -2,17 +2,13 @@ using System;
 using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
-using bridenex.obnera.core.variables;
-using bridenex.obnera.core.events;
-using bridenex.obnera.core.bridge;
-using bridenex.obnera.interfaces;
-using bridenex.obnera.core.plugins.TurboTable;
-using bridenex.obnera.core.variables.tuple;
+using bridenex.olcus.core.variables;
+using bridenex.olcus.core.plugins.TurboTable;
 using bridenex.support;
-using bridenex.obnera.plugins;
+using bridenex.olcus.plugins;
 using WeifenLuo.WinFormsUI.Docking;
 
-namespace bridenex.obnera.core
+namespace bridenex.olcus.core
 {
 	/// <summary>
 	/// Dockable window showing a PlgTurboTable's columns and rows; the table is pulled from the
@@ -80,7 +76,7 @@ namespace bridenex.obnera.core
         {
             this.components = new System.ComponentModel.Container();
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(GfxTurboTable));
-            this.listView1 = new bridenex.obnera.core.plugins.TurboTable.ListViewNoFlicker();
+            this.listView1 = new bridenex.olcus.core.plugins.TurboTable.ListViewNoFlicker();
             this.toolStrip1 = new System.Windows.Forms.ToolStrip();
             this.saveButton = new System.Windows.Forms.ToolStripButton();
             this.toolStripContainer1 = new System.Windows.Forms.ToolStripContainer();
@@ -188,7 +184,7 @@ namespace bridenex.obnera.core
                 if (parent.ColsChanged)
                 {
                     listView1.Columns.Clear();
-                    foreach (bridenex.obnera.core.plugins.TurboTable.TableColumn tc in parent.Cols)
+                    foreach (bridenex.olcus.core.plugins.TurboTable.TableColumn tc in parent.Cols)
                     {
                         HorizontalAlignment al = HorizontalAlignment.Left;
                         // Align 1 or any unknown value gives Left, 2 gives Right, 3 gives Center.
@@ -215,7 +211,7 @@ namespace bridenex.obnera.core
         {
             // Assumes listView1 already has an item at index i, which updateRows ensures before
             // calling.
-            bridenex.obnera.core.plugins.TurboTable.TableRow tr = parent.Rows[i];
+            bridenex.olcus.core.plugins.TurboTable.TableRow tr = parent.Rows[i];
             ListViewItem li = listView1.Items[i];
             while (li.SubItems.Count < tr.Cols.Count) li.SubItems.Add("");
             for (int j = 0; j < tr.Cols.Count; j++)

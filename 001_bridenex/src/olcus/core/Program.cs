@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using bridenex.olcus.core.commands;
 using bridenex.olcus.plugins;
-using bridenex.olcus.core.core;
 using bridenex.olcus.core.variables;
 using bridenex.olcus.core.pluginmanager;
 using bridenex.olcus.core.parser;

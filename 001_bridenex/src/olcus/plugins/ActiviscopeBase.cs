@@ -3,10 +3,8 @@ using System.Collections;
 
 using bridenex.olcus.core;
 using bridenex.olcus.core.gui;
-using bridenex.olcus.core.Variables.Argrules;
 using bridenex.olcus.core.variables;
 using bridenex.olcus.core.plugins.ActiviScope;
-using bridenex.olcus.ide.wizard;
 
 namespace bridenex.olcus.plugins
 {

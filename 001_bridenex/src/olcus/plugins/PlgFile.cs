@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using System.IO;
 using bridenex.olcus.core.plugins;
-using bridenex.olcus.core.plugins.IO;
 using bridenex.olcus.core.commands;
 using bridenex.olcus.core.variables;
 using bridenex.olcus.core.plugins.ActiviScope;

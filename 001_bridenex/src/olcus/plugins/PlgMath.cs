@@ -1,7 +1,6 @@
 using System;
 
 using bridenex.olcus.core.variables;
-using bridenex.olcus.core.dynamic;
 
 
 namespace bridenex.olcus.plugins {

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Windows.Forms;
 using System.Drawing;
 
-using bridenex.olcus.core.dynamic;
 using bridenex.olcus.core.variables;
 
 namespace bridenex.olcus.plugins {

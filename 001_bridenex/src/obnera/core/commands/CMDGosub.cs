@@ -1,20 +1,20 @@
 using System;
 using System.Collections.Generic ;
 
-using bridenex.obnera.core.variables;
-using bridenex.obnera.core.Variables.Planners;
-using bridenex.obnera.core.executer;
+using bridenex.olcus.core.variables;
+using bridenex.olcus.core.Variables.Planners;
+using bridenex.olcus.core.executer;
 
-namespace bridenex.obnera.core.commands {
+namespace bridenex.olcus.core.commands {
 	/// <summary>
 	/// Calls a sub: resolves the target to a code index, checks the argument types, builds a fresh
 	/// local space and jumps into the sub.
 	/// </summary>
 	public class CMDGosub : Command
 	{
-        private bridenex.obnera.core.Variables.Planners.Plan target = null;
-        private bridenex.obnera.core.Variables.Planners.Plan returnVal = null;
-        private List<bridenex.obnera.core.Variables.Planners.Plan> parameters = null;
+        private bridenex.olcus.core.Variables.Planners.Plan target = null;
+        private bridenex.olcus.core.Variables.Planners.Plan returnVal = null;
+        private List<bridenex.olcus.core.Variables.Planners.Plan> parameters = null;
         private int quickIDX = -1;
 
 		public CMDGosub(Plan target , List<Plan> param) {
@@ -48,14 +48,14 @@ namespace bridenex.obnera.core.commands {
         public int getIDXFromLabelName(String name) {
             CMDSub sub = prog.getSubByName(name);
             if(null == sub) return -1;
-            List<Type> localDecVars = bridenex.obnera.core.Variables.Planners.Plan.oPlanListToTypesArray(sub.getLocalDeclarationVarsPlans ());
-            List<Type> myParams = bridenex.obnera.core.Variables.Planners.Plan.oPlanListToTypesArray(this.parameters);
+            List<Type> localDecVars = bridenex.olcus.core.Variables.Planners.Plan.oPlanListToTypesArray(sub.getLocalDeclarationVarsPlans ());
+            List<Type> myParams = bridenex.olcus.core.Variables.Planners.Plan.oPlanListToTypesArray(this.parameters);
             // The gosub's own argument types are passed as the expected list and the sub's
             // declared types as the actual ones.
             if(!CMDSub.checkExcpectedParameterTypes(myParams, localDecVars)) {
                 throw new Exception("Line "+this.lineno+": Incompatible parameter values for GoSub "+name+": sub "+sub.getSubName ()+" ("+
-                    bridenex.support.Tools.typesToString(bridenex.obnera.core.Variables.Planners.Plan.oPlanListToTypesArray(sub.getLocalDeclarationVarsPlans ()))+") gosub expects: ("+
-                    bridenex.support.Tools.typesToString(bridenex.obnera.core.Variables.Planners.Plan.oPlanListToTypesArray(this.parameters))+")");
+                    bridenex.support.Tools.typesToString(bridenex.olcus.core.Variables.Planners.Plan.oPlanListToTypesArray(sub.getLocalDeclarationVarsPlans ()))+") gosub expects: ("+
+                    bridenex.support.Tools.typesToString(bridenex.olcus.core.Variables.Planners.Plan.oPlanListToTypesArray(this.parameters))+")");
             }
             // This is the sub header's position. execute jumps one line past it.
             return sub.mycodepos;
@@ -80,7 +80,7 @@ namespace bridenex.obnera.core.commands {
 			exec.setInstructionPoint(idx+1);
 		}
 
-        public static SubLocalSpace prepEnviroment(Executor exec , int cdIDX , bridenex.obnera.plugins.EventParams param) {
+        public static SubLocalSpace prepEnviroment(Executor exec , int cdIDX , bridenex.olcus.plugins.EventParams param) {
             return prepEnviroment(exec , cdIDX , param.getParams());
         }
 
@@ -106,7 +106,7 @@ namespace bridenex.obnera.core.commands {
             return sls;
         }
 		public override String getDesc(Executor exec)	{
-            return ">#" + this.quickIDX + "[" + this.target.getAsString(exec) + "](" + bridenex.obnera.core.Variables.Planners.Plan.oPlanListToString(exec ,  this.parameters)+")";
+            return ">#" + this.quickIDX + "[" + this.target.getAsString(exec) + "](" + bridenex.olcus.core.Variables.Planners.Plan.oPlanListToString(exec ,  this.parameters)+")";
 		}
 	}
 }

@@ -1,14 +1,9 @@
-using bridenex.obnera.core.executer;
-using bridenex.obnera.core.messages;
-using bridenex.obnera.core.Variables.Planners;
-using bridenex.obnera.core.variables;
-using bridenex.obnera.core.variables.array;
-using bridenex.obnera.core.variables.tuple;
-using bridenex.obnera.core.events;
-using bridenex.obnera.interfaces;
-using bridenex.obnera.plugins;
+using bridenex.olcus.core.executer;
+using bridenex.olcus.core.Variables.Planners;
+using bridenex.olcus.core.variables;
+using bridenex.olcus.plugins;
 
-namespace bridenex.obnera.core.commands
+namespace bridenex.olcus.core.commands
 {
     /// <summary>
     /// Conditional: when the condition is false it jumps to instPointer, otherwise execution falls

@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic ;
 
-using bridenex.obnera.core.variables;
-using bridenex.obnera.core.Variables.Planners;
-using bridenex.obnera.core.executer;
+using bridenex.olcus.core.variables;
+using bridenex.olcus.core.Variables.Planners;
+using bridenex.olcus.core.executer;
 
-namespace bridenex.obnera.core.commands {
+namespace bridenex.olcus.core.commands {
 	/// <summary>
 	/// Header line of a sub. Its local variable plans are kept in order, and the first paramcount
 	/// of them are the declared parameters.

@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
-namespace bridenex.obnera.core.gui {
+namespace bridenex.olcus.core.gui {
     /// <summary>
     /// Hosts one control docked to fill the form, and forwards the first-init and closing callbacks
     /// to it when it implements IFormInitializer.
@@ -70,7 +70,7 @@ namespace bridenex.obnera.core.gui {
         private void FormWrapper_FormClosing(object sender, System.Windows.Forms.FormClosingEventArgs e) {
             // Runs on every FormClosing, before the close is final, so the control is told even if
             // the close is later cancelled.
-            if(typeof(core.IFormInitializer).IsAssignableFrom(ctrl.GetType()))  ((core.IFormInitializer)ctrl).doFormClose();
+            if(typeof(IFormInitializer).IsAssignableFrom(ctrl.GetType()))  ((IFormInitializer)ctrl).doFormClose();
          }
         private IContainer components;
         private Timer iniTimer;
@@ -81,7 +81,7 @@ namespace bridenex.obnera.core.gui {
             iniTimer.Enabled = false;
             if(!isInited) {
                 isInited = true;
-                if(typeof(core.IFormInitializer).IsAssignableFrom(ctrl.GetType()))  ((core.IFormInitializer)ctrl).doFormInit();
+                if(typeof(IFormInitializer).IsAssignableFrom(ctrl.GetType()))  ((IFormInitializer)ctrl).doFormInit();
             }
             iniTimer.Dispose();
         }

@@ -2,15 +2,14 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-using bridenex.obnera.core.Variables.Planners;
-using bridenex.obnera.plugins;
-using bridenex.obnera.core.commands;
-using bridenex.obnera.core.pluginmanager;
-using bridenex.obnera.core.pluginmanager.meta;
-using bridenex.obnera.core.variables;
+using bridenex.olcus.core.Variables.Planners;
+using bridenex.olcus.plugins;
+using bridenex.olcus.core.commands;
+using bridenex.olcus.core.pluginmanager;
+using bridenex.olcus.core.variables;
 using bridenex.support;
 
-namespace bridenex.obnera.core.parser {
+namespace bridenex.olcus.core.parser {
 	/// <summary>
 	/// Handles the "declare" section, where each line has the form alias:plugin[(options)] and
 	/// creates one plugin object under that alias.
@@ -63,7 +62,7 @@ namespace bridenex.obnera.core.parser {
 			return Plan.getVoid();
 		}
 
-        public bridenex.obnera.plugins.Plugin createObject(String klassname , String alias) {
+        public bridenex.olcus.plugins.Plugin createObject(String klassname , String alias) {
             // Aliases are case-insensitive: they are stored lowercased, and a duplicate throws.
             alias = alias.ToLower();
             if(objectAliases.ContainsKey(alias)) throw new Exception("The alias "+alias+" is already in use.");
@@ -97,7 +96,7 @@ namespace bridenex.obnera.core.parser {
             }
         }
 
-        public void handleInitializer(bridenex.obnera.plugins.Plugin plg , List<Plan> parms){
+        public void handleInitializer(bridenex.olcus.plugins.Plugin plg , List<Plan> parms){
 			bool hasOnlyList = false;
 			// First looks for an initializer matching the parameter plans, then falls back to one
 			// that takes a single ArrayList.
@@ -135,11 +134,11 @@ namespace bridenex.obnera.core.parser {
 			}
 		}
 
-		public bridenex.obnera.plugins.Plugin getObjectByAlias(String alias) {
+		public bridenex.olcus.plugins.Plugin getObjectByAlias(String alias) {
 			// Lowercased here to match how createObject stores the alias.
 			alias = alias.ToLower();
 			if(!objectAliases.ContainsKey(alias)) throw new Exception("No object found by alias "+alias);
-			return objectAliases[alias] as bridenex.obnera.plugins.Plugin;
+			return objectAliases[alias] as bridenex.olcus.plugins.Plugin;
 		}
         public bool containsAlias(String name) {
             return objectAliases.ContainsKey(name.ToLower());

@@ -1,7 +1,7 @@
 using System;
-using bridenex.obnera.plugins;
+using bridenex.olcus.plugins;
 
-namespace bridenex.obnera.core.variables
+namespace bridenex.olcus.core.variables
 {
 	/// <summary>
 	/// Script variable that holds a reference to a plugin Event.
@@ -15,7 +15,7 @@ namespace bridenex.obnera.core.variables
             data = null;
 		}
 		
-        public OEvent(bridenex.obnera.plugins.Event plg){
+        public OEvent(bridenex.olcus.plugins.Event plg){
             data = plg;
         }
 	

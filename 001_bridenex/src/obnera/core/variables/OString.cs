@@ -2,7 +2,7 @@ using System;
 using System.Globalization;
 using System.ComponentModel;
 
-namespace bridenex.obnera.core.variables
+namespace bridenex.olcus.core.variables
 {
 	[TypeConverter(typeof(OStringTypeConverter))]
 	public class OString : OVariable
@@ -68,8 +68,8 @@ namespace bridenex.obnera.core.variables
                 OArray a = (OArray)source;
                 set(a.getValueAsString()??"");
             }
-            else if(source is bridenex.obnera.core.Variables.OProperty){
-                set((source as bridenex.obnera.core.Variables.OProperty).get());
+            else if(source is bridenex.olcus.core.Variables.OProperty){
+                set((source as bridenex.olcus.core.Variables.OProperty).get());
             }
             else throw new Exception(st+" cannot be converted to String");
         }

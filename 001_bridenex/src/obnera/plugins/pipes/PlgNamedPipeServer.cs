@@ -1,14 +1,14 @@
 #warning signed
 using System.Security.Principal;
 
-namespace bridenex.obnera.plugins.pipes
+namespace bridenex.olcus.plugins.pipes
 {
     public class PlgNamedPipeServer : CommonPipeWrapper
     {
-        private bridenex.obnera.serialtools.NamedPipeServer myPipeServer = null;
+        private bridenex.olcus.serialtools.NamedPipeServer myPipeServer = null;
 		
 		public PlgNamedPipeServer(){
-            myPipeServer = new bridenex.obnera.serialtools.NamedPipeServer();
+            myPipeServer = new bridenex.olcus.serialtools.NamedPipeServer();
             // Hands the pipe server to the base wrapper, which then drives it.
             this.setSerialRoot(myPipeServer);
 		}

@@ -5,7 +5,6 @@ using System.Xml;
 using bridenex.olcus.core.variables;
 using bridenex.olcus.plugins;
 using bridenex.olcus.core.DocumentationTools;
-using bridenex.olcus.core.library;
 using bridenex.olcus.core.Variables.Planners;
 
 namespace bridenex.olcus.core.DocumentationTools

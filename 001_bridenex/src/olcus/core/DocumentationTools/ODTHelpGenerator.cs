@@ -1,7 +1,6 @@
 using AODL.Document.TextDocuments;
 using AODL.Document.Content;
 using AODL.Document.Content.Text;
-using bridenex.olcus.core.stackspace;
 
 namespace bridenex.olcus.core.DocumentationTools
 {

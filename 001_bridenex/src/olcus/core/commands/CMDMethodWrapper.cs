@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Reflection;
 
 using bridenex.olcus.core.variables;
-using bridenex.olcus.core.plugins.IO;
 using bridenex.olcus.core.executer;
 using bridenex.olcus.core.Variables.Planners;
 using bridenex.olcus.plugins;

@@ -2,7 +2,6 @@ using System;
 using bridenex.olcus.core.Variables.Planners;
 using bridenex.olcus.core.variables;
 using bridenex.olcus.core.executer;
-using bridenex.olcus.core.Variables.Operator;
 
 namespace bridenex.olcus.core.commands
 {

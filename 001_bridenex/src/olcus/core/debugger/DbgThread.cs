@@ -12,6 +12,7 @@ using System.Runtime.CompilerServices;
 
 namespace bridenex.olcus.core.debugger
 {
+    using Label = System.Windows.Forms.Label;
     /// <summary>
     /// displays gui for currently selected thread
     /// i.e. displays code, variables and evtl. state of the executer

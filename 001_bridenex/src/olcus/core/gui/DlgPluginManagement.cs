@@ -10,6 +10,7 @@ using bridenex.olcus.core.gui;
 
 namespace bridenex.olcus.core.gui
 {
+  using Label = System.Windows.Forms.Label;
   /// <summary>
   /// Description of DlgPluginManagement.
   /// </summary>

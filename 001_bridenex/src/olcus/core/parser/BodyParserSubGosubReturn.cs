@@ -7,15 +7,10 @@ using bridenex.support;
 using bridenex.olcus.core;
 using bridenex.olcus.core.commands;
 using bridenex.olcus.core.executer;
-using bridenex.olcus.core.types;
-using bridenex.olcus.core.cmds;
-using bridenex.olcus.core.errors;
 
-using bridenex.olcus.core.Plots;
 using bridenex.olcus.core.Variables;
 using bridenex.olcus.core.Variables.Planners;
 
-using bridenex.olcus.core.DesignEngine;
 
 using bridenex.olcus.core.pluginmanager;
 

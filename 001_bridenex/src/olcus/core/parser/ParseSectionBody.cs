@@ -7,7 +7,6 @@ using bridenex.olcus.core.pluginmanager;
 using bridenex.olcus.core.commands;
 using bridenex.olcus.core.Variables.Planners;
 using bridenex.olcus.core.parser;
-using bridenex.olcus.core.exception;
 namespace bridenex.olcus.core.parser
 {
     /// <summary>

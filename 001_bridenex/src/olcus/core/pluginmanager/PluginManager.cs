@@ -9,7 +9,6 @@ using bridenex.support;
 using Microsoft.CSharp;
 using bridenex.olcus.core.variables;
 using bridenex.olcus.core.Variables.Planners;
-using bridenex.olcus.core.serialtools;
 
 using bridenex.olcus.core.parser;
 

@@ -10,7 +10,7 @@ using bridenex.olcus.decoupler;
 
 namespace bridenex.olcus.plugins.serial
 {
-	[Decoupler(typeof(IPrxDlgSimSerial))]
+	[Decoupler(typeof(IPrxDlgSimSerialPort))]
 	public partial class DlgSimSerialPort : OlcusDockable
 	{
 		/// <summary>

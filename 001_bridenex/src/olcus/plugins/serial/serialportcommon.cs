@@ -1,7 +1,6 @@
 using System;
 
 using bridenex.olcus.core.variables;
-using bridenex.olcus.core.dynamic;
 using bridenex.olcus.serialtools;
 using System.Windows.Forms;
 using bridenex.olcus.core;

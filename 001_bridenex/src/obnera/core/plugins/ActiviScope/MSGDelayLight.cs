@@ -1,10 +1,7 @@
-using bridenex.obnera.core.events;
-using bridenex.obnera.core.variables;
-using bridenex.obnera.plugins;
-using bridenex.obnera.core.variables.tuple;
-using bridenex.obnera.core.plugins.base_;
+using bridenex.olcus.core.variables;
+using bridenex.olcus.plugins;
 
-namespace bridenex.obnera.core.plugins.ActiviScope
+namespace bridenex.olcus.core.plugins.ActiviScope
 {
     /// <summary>
     /// Delay message reported with type id 2.

@@ -4,7 +4,7 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
 
-namespace bridenex.obnera.core.plugins.ActiviScope {
+namespace bridenex.olcus.core.plugins.ActiviScope {
 	/// <summary>
 	/// Shows statistics for one signal: current state, number of changes, average time before
 	/// rising and before falling edges, and change rate.

@@ -4,6 +4,7 @@ using System.Windows.Forms;
 
 namespace bridenex.olcus.core.plugins.ActiviScope
 {
+    using Label = System.Windows.Forms.Label;
     /// <summary>
     /// Live view of 32 activity sensors plus temperature, light and elapsed seconds; values arrive
     /// through signal calls and are painted every 500 ms by the timer.

@@ -11,37 +11,21 @@ using System.Xml.Serialization;
 using System.Reflection;
 using System.Reflection.Emit;
 
-using AODL.Document;
-using AODL.Document.Content;
-using AODL.Document.Content.Tables;
-using AODL.Document.Styles;
-using AODL.Document.TextDocuments;
 
-using rtfTextConverter;
-using OlcusSerialTools;
 
 
 using WeifenLuo.WinFormsUI.Docking;
 
 using bridenex.olcus.plugins;
-using bridenex.olcus.TimeTableConstruction;
-using bridenex.olcus.Collision;
-using bridenex.olcus.activiscope;
 
 using bridenex.olcus.decoupler;
-using bridenex.olcus.plugins.placid;
 
 using bridenex.olcus.core;
 using bridenex.olcus.core.parser;
 using bridenex.olcus.core.variables;
-using bridenex.olcus.core.collections;
 using bridenex.olcus.core.DocumentationTools;
 using bridenex.olcus.core.pluginmanager;
-using bridenex.olcus.core.exceptions;
 using bridenex.olcus.core.plugins.ActiviScope;
-using bridenex.olcus.core.analyze;
-using bridenex.olcus.core.proto;
-using bridenex.olcus.core.cache;
 
 
 /// <summary>
