@@ -10,6 +10,8 @@ using bridenex.olcus.core.pluginmanager;
 using bridenex.olcus.plugins;
 using bridenex.support;
 
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Olcus.Tests
 {
 	/// <summary>
@@ -20,21 +22,25 @@ namespace Olcus.Tests
 	{
 		private static readonly object gate = new object();
 		public static StringLogOutput output = null;
+		private static Logger log = null;
+		private static Config cfg = null;
 
+		/// <summary>Made global again on each call, since a test of the start replaces them.</summary>
 		public static void setUp()
 		{
 			lock (gate)
 			{
-				if (output != null)
-					return;
-				Directory.CreateDirectory(AppDomain.CurrentDomain.BaseDirectory + "plugins");
-				Logger log = new Logger();
-				log.setLoglevel(Logger.DEBUG);
-				output = new StringLogOutput();
-				log.addOutput(output);
+				if (output == null)
+				{
+					Directory.CreateDirectory(AppDomain.CurrentDomain.BaseDirectory + "plugins");
+					log = new Logger();
+					log.setLoglevel(Logger.DEBUG);
+					output = new StringLogOutput();
+					log.addOutput(output);
+					cfg = new Config("OlcusTests");
+					cfg.setValue("Plugin-Dir", "plugins/");
+				}
 				log.makeGlobal();
-				Config cfg = new Config("OlcusTests");
-				cfg.setValue("Plugin-Dir", "plugins/");
 				cfg.makeGlobal();
 				PluginManager.get().setConfig(cfg);
 				PluginManager.get().getSearchSpace();
@@ -139,7 +145,9 @@ namespace Olcus.Tests
 				}
 				System.Threading.Thread.Sleep(20);
 			}
-			return output.since(start);
+			string got = output.since(start);
+			File.AppendAllText("/tmp/olcus_test.log", "=====\n" + got);
+			return got;
 		}
 	}
 

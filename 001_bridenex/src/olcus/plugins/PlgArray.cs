@@ -45,9 +45,9 @@ namespace bridenex.olcus.plugins
         public OVoid put(OString index, OString value)
         {
             if (arr.ContainsKey(index.get()))
-                arr[index.get()] = value;
+                arr[index.get()] = new OString(value.get());
             else
-                arr.Add(index.get(), value);
+                arr.Add(index.get(), new OString(value.get()));
             return OVoid.getVoid();
         }
 

@@ -76,7 +76,10 @@ namespace bridenex.olcus.core.commands
                 // The index is always converted to a string, because array keys are strings.
                 OString bsIdx = (OString)idx.retrieveVariable(exec, typeof(OString));
                 OVariable bValue = value.retrieveVariable(exec);
-                arrayArr.set(bsIdx.get(), bValue);
+                // The element keeps a copy of the value, not the caller's variable object.
+                OVariable bCopy = (OVariable)OVariable.instanceClass(bValue.GetType());
+                bCopy.set(bValue);
+                arrayArr.set(bsIdx.get(), bCopy);
 
                 // The destination must be an OString; it receives the assigned value converted to
                 // a string.

@@ -97,7 +97,7 @@ namespace bridenex.olcus.core.commands
 			try {
 				retVal=(OVariable)(method.Invoke(plg, objParams));
 			}
-			catch(Exception e) {
+			catch(TargetInvocationException e) {
 				// Invoke wraps what the plugin throws, so the inner exception is rethrown to show
 				// the plugin's own error.
 				throw e.InnerException;

@@ -136,13 +136,15 @@ namespace bridenex.olcus.core.executer
 					instructionPointer++;
 
 					// is it out of range?
-					if (!stopped && (instructionPointer<0 || instructionPointer>prog.getCode().Count))
+					if (!stopped && (instructionPointer<0 || instructionPointer>=prog.getCode().Count))
 						throw new Exception(exName+":Instruction pointer out of Range.");
 				}
 			}
 			catch (Exception e) 
 			{
-				throw e;
+				// This runs on the executor's own thread, where a rethrow would end the process:
+				// the error is logged instead.
+				execManager.log.logException(e);
 			} 
 			finally 
 			{

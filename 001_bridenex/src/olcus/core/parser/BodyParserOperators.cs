@@ -296,7 +296,7 @@ namespace bridenex.olcus.core.parser
 		}
 
 		/// <summary>
-		/// Higher values bind tighter: 10 for * and /, 9 for + - and NOT, 8 for comparisons and
+		/// Higher values bind tighter: 10 for * and /, 9 for + - and NOT, 8 for comparisons, 7 for
 		/// logic. Because a new list is built on every call, the idx fields can be changed freely.
 		/// </summary>
 		public List<OpSearchHelp> getOpSearchHelp()
@@ -317,27 +317,27 @@ namespace bridenex.olcus.core.parser
 			// <>
 			lstOp.Add(new OpSearchHelp("<>", 8, CMDCompare.Mode.unequal, typeof(CMDCompare)));
 			// and
-			lstOp.Add(new OpSearchHelp("and", 8, CMDCompare.Mode.and, typeof(CMDCompare)));
+			lstOp.Add(new OpSearchHelp("and", 7, CMDCompare.Mode.and, typeof(CMDCompare)));
 			// or
-			lstOp.Add(new OpSearchHelp("or", 8, CMDCompare.Mode.or, typeof(CMDCompare)));
+			lstOp.Add(new OpSearchHelp("or", 7, CMDCompare.Mode.or, typeof(CMDCompare)));
 			// xor
-			lstOp.Add(new OpSearchHelp("xor", 8, CMDCompare.Mode.xor, typeof(CMDCompare)));
+			lstOp.Add(new OpSearchHelp("xor", 7, CMDCompare.Mode.xor, typeof(CMDCompare)));
 			// and
-			lstOp.Add(new OpSearchHelp("&&", 8, CMDCompare.Mode.and, typeof(CMDCompare)));
+			lstOp.Add(new OpSearchHelp("&&", 7, CMDCompare.Mode.and, typeof(CMDCompare)));
 			// or
-			lstOp.Add(new OpSearchHelp("||", 8, CMDCompare.Mode.or, typeof(CMDCompare)));
+			lstOp.Add(new OpSearchHelp("||", 7, CMDCompare.Mode.or, typeof(CMDCompare)));
 			// xor
-			lstOp.Add(new OpSearchHelp("^^", 8, CMDCompare.Mode.xor, typeof(CMDCompare)));
+			lstOp.Add(new OpSearchHelp("^^", 7, CMDCompare.Mode.xor, typeof(CMDCompare)));
 			// >=
-			lstOp.Add(new OpSearchHelp(">=", 8, CMDCompare.Mode.lessorequal, typeof(CMDCompare)));
+			lstOp.Add(new OpSearchHelp(">=", 8, CMDCompare.Mode.greaterorequal, typeof(CMDCompare)));
 			// <=
-			lstOp.Add(new OpSearchHelp("<=", 8, CMDCompare.Mode.greaterorequal, typeof(CMDCompare)));
+			lstOp.Add(new OpSearchHelp("<=", 8, CMDCompare.Mode.lessorequal, typeof(CMDCompare)));
 			// and
-			lstOp.Add(new OpSearchHelp("&", 8, CMDCompare.Mode.and, typeof(CMDCompare)));
+			lstOp.Add(new OpSearchHelp("&", 7, CMDCompare.Mode.and, typeof(CMDCompare)));
 			// or
-			lstOp.Add(new OpSearchHelp("|", 8, CMDCompare.Mode.or, typeof(CMDCompare)));
+			lstOp.Add(new OpSearchHelp("|", 7, CMDCompare.Mode.or, typeof(CMDCompare)));
 			// xor
-			lstOp.Add(new OpSearchHelp("^", 8, CMDCompare.Mode.xor, typeof(CMDCompare)));
+			lstOp.Add(new OpSearchHelp("^", 7, CMDCompare.Mode.xor, typeof(CMDCompare)));
 			// <
 			lstOp.Add(new OpSearchHelp("<", 8, CMDCompare.Mode.less, typeof(CMDCompare)));
 			// >
