@@ -1,5 +1,9 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using bridenex.olcus.core;
 using bridenex.olcus.core.parser;
 using Xunit;
 
@@ -168,6 +172,102 @@ namespace Olcus.Tests
 		}
 
 		[Fact]
+		public void globalsAreResetBeforeEachRun()
+		{
+			Maintenance maint = new Maintenance();
+			BehindLicence.setUp();
+			maint.log = bridenex.support.Logger.get();
+			Parser pars = BehindLicence.newParser();
+			pars.parseStream(new StreamReader(new MemoryStream(System.Text.Encoding.ASCII.GetBytes("global\ni : integer = 3\nbody\nconsole.echo(\"i=\" + i)\ni = i + 10\n"))));
+			pars.finalizeProg();
+			maint.prog = pars.prog;
+			int mark = BehindLicence.output.mark();
+			maint.runProgram(false);
+			maint.pollCompetionWait();
+			maint.runProgram(false);
+			maint.pollCompetionWait();
+			string log = BehindLicence.output.since(mark);
+			Assert.Equal(2, log.Split(new[] { "i=3" }, StringSplitOptions.None).Length - 1);
+			Assert.DoesNotContain("i=13", log);
+		}
+
+		[Fact]
+		public void arrayCommands()
+		{
+			string log = run(
+				"global\n" +
+				"arr : array\n" +
+				"b : boolean = false\n" +
+				"n : integer = 0\n" +
+				"body\n" +
+				"arr.add(\"k\", 7)\n" +
+				"arr[\"x\"] = \"y\"\n" +
+				"b = arr.contains(\"k\")\n" +
+				"console.echo(\"has k \" + b + \" k=\" + arr[\"k\"])\n" +
+				"b = arr.remove(\"k\")\n" +
+				"b = arr.contains(\"k\")\n" +
+				"n = arr.len\n" +
+				"console.echo(\"has k \" + b + \" len=\" + n)\n");
+			Assert.Contains("has k true k=7", log);
+			Assert.Contains("has k false len=1", log);
+		}
+
+		[Fact]
+		public void pluginCallsPropertiesAndEvents()
+		{
+			TcpListener peer = new TcpListener(IPAddress.Loopback, 0);
+			peer.Start();
+			int port = ((IPEndPoint)peer.LocalEndpoint).Port;
+			Thread server = new Thread(() =>
+			{
+				try
+				{
+					using (TcpClient c = peer.AcceptTcpClient())
+					{
+						byte[] hello = System.Text.Encoding.ASCII.GetBytes("hello line\n");
+						c.GetStream().Write(hello, 0, hello.Length);
+						Thread.Sleep(1000);
+					}
+				}
+				catch (SocketException) {}
+			});
+			server.Start();
+			try
+			{
+				string log = run(
+					"declare\n" +
+					"t : TestPlugin\n" +
+					"c : PlgSocketClient\n" +
+					"global\n" +
+					"got : string = \"\"\n" +
+					"body\n" +
+					"t.Data = 42\n" +
+					"got = t.Data\n" +
+					"console.echo(\"data=\" + got + \" \" + string.left(\"abcdef\", 3))\n" +
+					"got = \"\"\n" +
+					"c.setevent(getline, online)\n" +
+					"c.Port = " + port + "\n" +
+					"c.open()\n" +
+					"while(got == \"\")\n" +
+					" system.sleep(20)\n" +
+					"wend\n" +
+					"console.echo(\"got \" + got)\n" +
+					"c.close()\n" +
+					"end\n" +
+					"sub(\"online\", line:string)\n" +
+					"got = line\n" +
+					"return()\n");
+				Assert.Contains("data=42 abc", log);
+				Assert.Contains("got hello line", log);
+			}
+			finally
+			{
+				peer.Stop();
+				server.Join();
+			}
+		}
+
+		[Fact]
 		public void includeWrapRemarksAndSemicolon()
 		{
 			string inc = Path.Combine(Path.GetTempPath(), "olcus_inc_" + Guid.NewGuid().ToString("N") + ".olc");
@@ -186,6 +286,16 @@ namespace Olcus.Tests
 			{
 				File.Delete(inc);
 			}
+		}
+
+		[Theory]
+		[InlineData("body\nif(1 == 1)\nconsole.echo(\"x\")\n")]
+		[InlineData("body\nwhile(1 == 1)\nconsole.echo(\"x\")\n")]
+		[InlineData("body\ngoto(nowhere)\n")]
+		[InlineData("body\nlabel(a)\nlabel(a)\n")]
+		public void structuralErrorsStopTheParse(string script)
+		{
+			Assert.ThrowsAny<Exception>(() => run(script));
 		}
 
 		[Fact]

@@ -67,9 +67,9 @@ namespace bridenex.olcus.core.parser {
             alias = alias.ToLower();
             if(objectAliases.ContainsKey(alias)) throw new Exception("The alias "+alias+" is already in use.");
 
-            if(null != PluginManager.get().getFunctionTypeByName(klassname)){
-                // The "Plg" prefix is added only when the given name resolves to a type and does
-                // not already start with "plg" in any case.
+            if(null == PluginManager.get().getFunctionTypeByName(klassname)){
+                // The "Plg" prefix is added only when the given name does not resolve to a type and
+                // does not already start with "plg" in any case.
                 if(!"plg".Equals(klassname.ToLower().Substring(0,3))) klassname = "Plg"+klassname;
             }
             Plugin obj = PluginManager.get().instanceFunctionPluginByName(klassname);
