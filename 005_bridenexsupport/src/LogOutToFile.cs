@@ -47,6 +47,8 @@ namespace bridenex.support {
 		{
 			if (lvl<parent.getLogLevel()) {
 				sw.WriteLine(msg);
+				// Flushed so that the size check below sees every line written.
+				sw.Flush();
 				FileInfo f=new FileInfo(fname);
 				if(f.Length > maxFileSize) {
 					sw.Flush();

@@ -60,7 +60,7 @@ namespace bridenex.olcus.plugins
         {
             if (!arr.ContainsKey(index.get()))
                 throw new Exception("The index '" + index.get() + "' does not exist in this array.");
-            // Returns the same OString instance that was passed to put, not a copy.
+            // Returns the copy that put stored, not the caller's variable.
             return (OString) arr[index.get()];
         }
 

@@ -20,7 +20,7 @@ namespace bridenex.olcus.plugins
         /// <summary>
         /// A path given at creation opens the file straight away.
         /// </summary>
-        private void initializer(core.variables.OString path) {
+        public void initializer(core.variables.OString path) {
             open(path);
         }
 

@@ -42,7 +42,7 @@ namespace bridenex.olcus.plugins {
             return new ODouble(Math.Acos(value.get()));
         }
 
-        public ODouble ssin(ODouble value) {
+        public ODouble asin(ODouble value) {
             return new ODouble(Math.Asin(value.get()));
         }
 
@@ -51,8 +51,8 @@ namespace bridenex.olcus.plugins {
         }
 
         public ODouble atan2(ODouble x, ODouble y) {
-            // Math.Atan2 takes (y, x): the first argument here is passed as y.
-            return new ODouble(Math.Atan2(x.get(), y.get()));
+            // Math.Atan2 takes (y, x).
+            return new ODouble(Math.Atan2(y.get(), x.get()));
         }
 
         public OLong bigMul(OInteger a, OInteger b) {

@@ -47,11 +47,9 @@ namespace bridenex.olcus.plugins
 
 			if (idx.get() < 0)
 				throw new Exception("Invalid string start index " + idx.get() + " no negative index allowed.");
-			else if (idx.get() > str.get().Length)
+			else if (idx.get() >= str.get().Length)
 				throw new Exception("Invalid string start index " + idx.get() + " the index exceeds the lenght of the string");
 
-			// An idx equal to the string length passes the checks above, and then Substring throws
-			// because no character is left to take.
 			result = str.get().Substring(idx.getInt(), 1);
 
 			return new OString(result);

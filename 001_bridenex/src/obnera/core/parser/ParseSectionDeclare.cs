@@ -117,7 +117,7 @@ namespace bridenex.olcus.core.parser {
 					+ BodyParserFunctions.listMethods(plg.GetType() , init_methodname));
 			}
 			if(hasOnlyList){
-				List<OVariable> oVars = Plan.oPlanListToVariables(null , parms);
+				ArrayList oVars = new ArrayList(Plan.oPlanListToVariables(null , parms));
 				mi.Invoke(plg , new object[]{oVars});
 			}else{
 				// prepare parameters
