@@ -32,8 +32,10 @@ namespace bridenex.olcus.serialtools {
 			display.writeData( data, start, length );
 		}
 
+		/// <summary>
+		/// The display shows each write at once, so there is nothing to flush.
+		/// </summary>
 		public override void flush() {
-			networkStream.Flush();
 		}
 	}
 }

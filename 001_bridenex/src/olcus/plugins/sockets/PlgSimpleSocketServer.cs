@@ -33,10 +33,13 @@ namespace bridenex.olcus.plugins.sockets
             base.create();
         }
 
+        /// <summary>
+        /// Sets the port only: declarations are read before the program runs, when the server
+        /// could not accept, so the script opens it.
+        /// </summary>
         public void initializer(OInteger port)
         {
             this.port = port;
-            open();
         }
 
         public OVoid open()

@@ -40,6 +40,19 @@ namespace bridenex.olcus.plugins.sockets {
 		}
 
 		
+		/// <summary>
+		/// The initializer, setAddress and setPort set the properties that open() reads.
+		/// </summary>
+		public override OVoid setAddress(OString address) {
+			this.address = new OString(address.get());
+			return OVoid.getVoid();
+		}
+
+		public override OVoid setPort(OInteger port) {
+			this.port = new OInteger(port.get());
+			return OVoid.getVoid();
+		}
+
 		public OVoid open() {
 			// The port is narrowed to int before the connection is made.
 			mySocketClient.open(address.get(), (int)port.get());

@@ -31,9 +31,8 @@ namespace bridenex.olcus.plugins.sockets
 
         public void initializer(OString addr, OInteger port)
         {
-            myCommonSocket.setAddr(addr.get());
-            // Script integers are narrowed to int, so ports outside the int range wrap around.
-            myCommonSocket.setPort((int)port.get());
+            setAddress(addr);
+            setPort(port);
         }
 
         public override OVoid open()
@@ -42,14 +41,15 @@ namespace bridenex.olcus.plugins.sockets
             return OVoid.getVoid();
         }
 
-        public OVoid setAddress(OString address)
+        public virtual OVoid setAddress(OString address)
         {
             this.myCommonSocket.setAddr(address.get());
             return OVoid.getVoid();
         }
 
-        public OVoid setPort(OInteger port)
+        public virtual OVoid setPort(OInteger port)
         {
+            // Script integers are narrowed to int, so ports outside the int range wrap around.
             this.myCommonSocket.setPort((int)port.get());
             return OVoid.getVoid();
         }

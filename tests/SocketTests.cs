@@ -1,0 +1,159 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using Xunit;
+
+namespace Olcus.Tests
+{
+	/// <summary>The socket plugins against peers on loopback that the tests run.</summary>
+	public class SocketTests
+	{
+		private static TcpListener listen(out int port)
+		{
+			TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+			l.Start();
+			port = ((IPEndPoint)l.LocalEndpoint).Port;
+			return l;
+		}
+
+		/// <summary>Serves one connection on a background thread; a stopped listener ends it.</summary>
+		private static Thread serve(TcpListener l, Action<StreamReader, StreamWriter> talk)
+		{
+			Thread t = new Thread(() =>
+			{
+				try
+				{
+					using (TcpClient c = l.AcceptTcpClient())
+					{
+						StreamReader r = new StreamReader(c.GetStream());
+						StreamWriter w = new StreamWriter(c.GetStream());
+						w.AutoFlush = true;
+						talk(r, w);
+					}
+				}
+				catch (Exception) {}
+			});
+			t.IsBackground = true;
+			t.Start();
+			return t;
+		}
+
+		[Fact]
+		public void clientWritesReadsAndGetsLineEvents()
+		{
+			int p1, p2;
+			TcpListener l1 = listen(out p1), l2 = listen(out p2);
+			Thread t1 = serve(l1, (r, w) => w.Write("pong " + r.ReadLine() + "\n"));
+			Thread t2 = serve(l2, (r, w) => { w.Write("pushed line\n"); r.ReadLine(); });
+			try
+			{
+				string log = BehindLicence.run(
+					"declare\n" +
+					"c : PlgSocketClient(\"127.0.0.1\", " + p1 + ")\n" +
+					"c2 : PlgSocketClient\n" +
+					"global\n" +
+					"line : string = \"\"\n" +
+					"got : string = \"\"\n" +
+					"body\n" +
+					"c.open()\n" +
+					"c.writeLine(\"ping\")\n" +
+					"line = c.readline()\n" +
+					"console.echo(\"answer \" + line)\n" +
+					"c.close()\n" +
+					"c2.setAddress(\"127.0.0.1\")\n" +
+					"c2.setPort(" + p2 + ")\n" +
+					"c2.setevent(getline, online)\n" +
+					"c2.open()\n" +
+					"while(got == \"\")\n system.sleep(20)\nwend\n" +
+					"console.echo(\"event \" + got)\n" +
+					"c2.close()\n" +
+					"end\n" +
+					"sub(\"online\", l:string)\n" +
+					"got = l\n" +
+					"return()\n");
+				Assert.Contains("answer pong ping", log);
+				Assert.Contains("event pushed line", log);
+			}
+			finally
+			{
+				l1.Stop();
+				l2.Stop();
+			}
+		}
+
+		[Fact]
+		public void simpleServerTalksToOneClientAndTurnsAwayTheSecond()
+		{
+			int port;
+			TcpListener probe = listen(out port);
+			probe.Stop();
+			string answer = null, second = null;
+			Thread peer = new Thread(() =>
+			{
+				TcpClient c1 = null;
+				for (int i = 0; i < 100 && c1 == null; i++)
+				{
+					try { c1 = new TcpClient("127.0.0.1", port); }
+					catch (SocketException) { Thread.Sleep(50); }
+				}
+				StreamWriter w = new StreamWriter(c1.GetStream());
+				w.Write("hi\n");
+				w.Flush();
+				answer = new StreamReader(c1.GetStream()).ReadLine();
+				using (TcpClient c2 = new TcpClient("127.0.0.1", port))
+					second = new StreamReader(c2.GetStream()).ReadToEnd();
+				c1.Close();
+			});
+			peer.IsBackground = true;
+			peer.Start();
+			string log = BehindLicence.run(
+				"declare\n" +
+				"s : PlgSimpleSocketServer(" + port + ")\n" +
+				"global\n" +
+				"line : string = \"\"\n" +
+				"body\n" +
+				"s.open()\n" +
+				"line = s.readline()\n" +
+				"s.writeLine(\"got \" + line)\n" +
+				"system.sleep(1500)\n" +
+				"s.close()\n");
+			Assert.True(peer.Join(10000));
+			Assert.Equal("got hi", answer);
+			Assert.Contains("already is a client connected", second);
+		}
+
+		[Fact]
+		public void refusedConnectionAndReadWithoutDataAreRunTimeErrors()
+		{
+			int port;
+			TcpListener probe = listen(out port);
+			probe.Stop();
+			string log = BehindLicence.run(
+				"declare\n" +
+				"c : PlgSocketClient\n" +
+				"body\n" +
+				"c.open(\"127.0.0.1\", " + port + ")\n");
+			Assert.Contains("MainExec:4 : Failed to connect to server at 127.0.0.1:" + port, log);
+
+			TcpListener l = listen(out port);
+			serve(l, (r, w) => { });
+			try
+			{
+				log = BehindLicence.run(
+					"declare\n" +
+					"c : PlgSocketClient\n" +
+					"body\n" +
+					"c.open(\"127.0.0.1\", " + port + ")\n" +
+					"c.close()\n" +
+					"c.readByteAsync()\n");
+				Assert.Contains("MainExec:6 :", log);
+			}
+			finally
+			{
+				l.Stop();
+			}
+		}
+	}
+}
