@@ -155,5 +155,37 @@ namespace Olcus.Tests
 				l.Stop();
 			}
 		}
+
+		[Fact]
+		public void socketSimulatorDialogShowsWritesAndSendsData()
+		{
+			Ui.start();
+			System.Threading.Tasks.Task<string> run = Ui.runScript(
+				"declare\n" +
+				"sim : PlgSocketSim\n" +
+				"global\n" +
+				"line : string = \"\"\n" +
+				"body\n" +
+				"sim.open()\n" +
+				"sim.writeLine(\"to the dialog\")\n" +
+				"line = sim.readline()\n" +
+				"console.echo(\"typed \" + line)\n");
+			bridenex.olcus.plugins.sockets.DlgSimSocket dlg = Ui.find<bridenex.olcus.plugins.sockets.DlgSimSocket>();
+			System.Windows.Forms.ListView incoming = Ui.field<System.Windows.Forms.ListView>(dlg, "lvwIncoming");
+			DateTime until = DateTime.Now.AddSeconds(10);
+			while (Ui.call(() => incoming.Items.Count) == 0 && DateTime.Now < until)
+				Thread.Sleep(50);
+			Assert.Equal("to the dialog\n", Ui.call(() => incoming.Items[0].SubItems[1].Text));
+			Assert.Contains("9999", Ui.call(() => dlg.Text));
+			Ui.call(() =>
+			{
+				Ui.field<bridenex.olcus.core.DataInput>(dlg, "dataInput1").setText("from the dialog");
+				System.Windows.Forms.ComboBox nl = Ui.field<System.Windows.Forms.ComboBox>(dlg, "cmdNewLine");
+				nl.SelectedItem = @"\n";
+				Ui.field<System.Windows.Forms.Button>(dlg, "cmdSend").PerformClick();
+			});
+			Ui.screenshot("/tmp/socketsim.png");
+			Assert.Contains("typed from the dialog", run.Result);
+		}
 	}
 }

@@ -1,0 +1,94 @@
+using System;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using bridenex.olcus.decoupler;
+
+namespace Olcus.Tests
+{
+	/// <summary>
+	/// A UI thread with a running message loop and the DecouplerManager built on its form, as the
+	/// start builds it; the tests drive windows through it.
+	/// </summary>
+	public static class Ui
+	{
+		private static Form main = null;
+
+		public static void start()
+		{
+			lock (typeof(Ui))
+			{
+				if (main != null)
+				{
+					new DecouplerManager(main);
+					return;
+				}
+				ManualResetEvent ready = new ManualResetEvent(false);
+				Thread t = new Thread(() =>
+				{
+					main = new Form();
+					IntPtr h = main.Handle;
+					new DecouplerManager(main);
+					ready.Set();
+					Application.Run();
+				});
+				t.SetApartmentState(ApartmentState.STA);
+				t.IsBackground = true;
+				t.Start();
+				ready.WaitOne();
+			}
+		}
+
+		public static T call<T>(Func<T> f)
+		{
+			return (T)main.Invoke(f);
+		}
+
+		public static void call(Action a)
+		{
+			main.Invoke(a);
+		}
+
+		/// <summary>Waits until a form of type T is open and returns it.</summary>
+		public static T find<T>(int timeoutMs = 10000) where T : Form
+		{
+			DateTime until = DateTime.Now.AddMilliseconds(timeoutMs);
+			while (DateTime.Now < until)
+			{
+				T found = call(() =>
+				{
+					foreach (Form f in Application.OpenForms)
+						if (f is T && f.Visible)
+							return (T)f;
+					return null;
+				});
+				if (found != null)
+					return found;
+				Thread.Sleep(50);
+			}
+			throw new TimeoutException("no " + typeof(T).Name + " window opened");
+		}
+
+		/// <summary>A private field of a window, such as one of its controls.</summary>
+		public static T field<T>(object obj, string name)
+		{
+			return (T)obj.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(obj);
+		}
+
+		/// <summary>Runs a script on another thread while the test drives its windows.</summary>
+		public static Task<string> runScript(string script)
+		{
+			return Task.Run(() => BehindLicence.run(script));
+		}
+
+		/// <summary>Saves the screen, for a look at a window.</summary>
+		public static void screenshot(string file)
+		{
+			string display = Environment.GetEnvironmentVariable("DISPLAY");
+			if (string.IsNullOrEmpty(display) || Environment.GetEnvironmentVariable("OLCUS_SCREENSHOTS") == null)
+				return;
+			System.Diagnostics.Process.Start("import", "-window root " + file).WaitForExit(10000);
+		}
+	}
+}
