@@ -14,13 +14,22 @@ namespace Olcus.Tests
 		public void startRefusesWithoutLicenceFile()
 		{
 			Assert.False(File.Exists(AppDomain.CurrentDomain.BaseDirectory + "license.xml"));
+			string boxTitle;
+			Exception refused = refusedStart(out boxTitle);
+			Assert.Equal("License file corrupt: 'license.xml'", refused.Message);
+			Assert.Equal("Licensing Error", boxTitle);
+		}
+
+		/// <summary>
+		/// Runs Maintenance.initialize as the start does, on a UI thread; its licence box is modal,
+		/// so a timer inside the box's loop closes it.
+		/// </summary>
+		public static Exception refusedStart(out string boxTitle)
+		{
 			Exception refused = null;
-			string boxText = null;
+			string title = null;
 			Thread ui = new Thread(() =>
 			{
-				Form main = new Form();
-				IntPtr handle = main.Handle;
-				// The licence box is modal: a timer inside its loop reads and closes it.
 				System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer();
 				closer.Interval = 200;
 				closer.Tick += delegate
@@ -28,9 +37,9 @@ namespace Olcus.Tests
 					Form[] open = new Form[Application.OpenForms.Count];
 					((System.Collections.ICollection)Application.OpenForms).CopyTo(open, 0);
 					foreach (Form f in open)
-						if (f != main && f.Text == "Licensing Error")
+						if (f.Text == "Licensing Error")
 						{
-							boxText = f.Text;
+							title = f.Text;
 							f.Close();
 						}
 				};
@@ -50,8 +59,8 @@ namespace Olcus.Tests
 			ui.Start();
 			Assert.True(ui.Join(60000), "the licence box was not closed");
 			Assert.NotNull(refused);
-			Assert.Equal("License file corrupt: 'license.xml'", refused.Message);
-			Assert.NotNull(boxText);
+			boxTitle = title;
+			return refused;
 		}
 
 		/// <summary>The forms load their images and icons from the embedded resources.</summary>

@@ -69,7 +69,7 @@ namespace bridenex.support
 					cnt++;
 				}
 
-				if (Environment.GetEnvironmentVariable("computername").Equals("devhost.example")) return;
+				if ("devhost.example".Equals(client)) return;
 				//post the data
 				WebRequest wrq = WebRequest.Create(phoneHomeServer);
 				wrq.Timeout = 1000;

@@ -30,8 +30,11 @@ namespace bridenex.support
 			if (buffer.Count>0) {
 				tb.SuspendLayout();
 				if (tb.Lines.Length>maxItems) {
-					for (int i  =0; i<(maxItems/10); i++)
-						tb.Clear();
+					// drops the oldest tenth of the lines
+					string[] lines = tb.Lines;
+					string[] kept = new string[lines.Length-(maxItems/10)];
+					Array.Copy(lines, maxItems/10, kept, 0, kept.Length);
+					tb.Lines = kept;
 				}
 				StringBuilder sb = new StringBuilder();
 				foreach (String s in buffer) {

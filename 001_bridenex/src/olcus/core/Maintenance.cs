@@ -126,7 +126,7 @@ namespace bridenex.olcus.core
 
 				LogOutPhoneHome hLog=new LogOutPhoneHome(Path.GetTempPath()+"temp.dbg");
 				hLog.setApplication(getVersion());
-				hLog.setServer("http://www.feedback-server.example/feedback.php");
+				hLog.setServer(cfg.getValue("Feedback-Server", "http://www.feedback-server.example/feedback.php"));
 				hLog.setClient(System.Environment.GetEnvironmentVariable("COMPUTERNAME"));
 				log.addOutput(hLog);
 
