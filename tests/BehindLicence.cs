@@ -39,6 +39,7 @@ namespace Olcus.Tests
 					log.addOutput(output);
 					cfg = new Config("OlcusTests");
 					cfg.setValue("Plugin-Dir", "plugins/");
+					cfg.setValue("XMLDocPath", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "xmldocs") + "/");
 				}
 				log.makeGlobal();
 				cfg.makeGlobal();

@@ -88,6 +88,7 @@ namespace Olcus.Tests
 			string display = Environment.GetEnvironmentVariable("DISPLAY");
 			if (string.IsNullOrEmpty(display) || Environment.GetEnvironmentVariable("OLCUS_SCREENSHOTS") == null)
 				return;
+			Thread.Sleep(1000);
 			System.Diagnostics.Process.Start("import", "-window root " + file).WaitForExit(10000);
 		}
 	}

@@ -70,9 +70,7 @@ namespace bridenex.olcus.core
             fullname.Append(prop.DeclaringType.FullName);
             fullname.Append(".");
             fullname.Append(prop.Name);
-            // Matching is a case-insensitive prefix on "P:Namespace.Type.Prop". The first member
-            // whose name begins this way wins, so a property whose name extends another's can be
-            // matched by mistake.
+            // Matching is case-insensitive on the whole id "P:Namespace.Type.Prop".
             String pathstart = fullname.ToString().ToLower();
 
             XmlNodeList nl = doc.SelectNodes("doc/members/member");
@@ -84,7 +82,7 @@ namespace bridenex.olcus.core
             foreach (XmlNode n in nl)
             {
                 XmlAttribute att = n.Attributes["name"];
-                if (att.Value.ToLower().StartsWith(pathstart))
+                if (att.Value.ToLower().Equals(pathstart))
                 {
                     return n;
                 }
@@ -102,9 +100,8 @@ namespace bridenex.olcus.core
             fullname.Append(meth.DeclaringType.FullName);
             fullname.Append(".");
             fullname.Append(meth.Name);
-            // Parameterless methods carry no parentheses, so the prefix "M:T.Name" also matches
-            // the first overload in the file. Generic or nested parameter types have FullName
-            // forms that may not match the doc ID text.
+            // Parameterless methods carry no parentheses, as in the doc ID. Generic or nested
+            // parameter types have FullName forms that may not match the doc ID text.
             if (meth.GetParameters().Length > 0)
             {
                 fullname.Append("(");
@@ -127,7 +124,7 @@ namespace bridenex.olcus.core
             foreach (XmlNode n in nl)
             {
                 XmlAttribute att = n.Attributes["name"];
-                if (att.Value.ToLower().StartsWith(pathstart))
+                if (att.Value.ToLower().Equals(pathstart))
                 {
                     return n;
                 }
@@ -140,8 +137,7 @@ namespace bridenex.olcus.core
         public XmlNode getDescFromDocument(Type typ)
         {
             XmlDocument doc = getXmlDocument(typ);
-            // Types use the "T:" prefix. The same prefix test also matches a type whose name
-            // begins with this one, such as "T:A.Foo" matching "T:A.FooBar".
+            // Types use the "T:" prefix.
             String pathstart = "T:" + typ.FullName;
 
             XmlNodeList nl = doc.SelectNodes("doc/members/member");
@@ -151,7 +147,7 @@ namespace bridenex.olcus.core
             foreach (XmlNode n in nl)
             {
                 XmlAttribute att = n.Attributes["name"];
-                if (att.Value.ToLower().StartsWith(pathstart.ToLower()))
+                if (att.Value.ToLower().Equals(pathstart.ToLower()))
                 {
                     return n;
                 }
@@ -172,7 +168,7 @@ namespace bridenex.olcus.core
             foreach (XmlNode n in nl)
             {
                 XmlAttribute att = n.Attributes["name"];
-                if (att.Value.ToLower().StartsWith(pathstart.ToLower()))
+                if (att.Value.ToLower().Equals(pathstart.ToLower()))
                 {
                     return n;
                 }

@@ -14,6 +14,8 @@ namespace bridenex.olcus.core.gui {
         
         public FormWrapper(System.Windows.Forms.Control ctrl, String title) {
             InitializeComponent();
+            // The first tick calls the control's doFormInit once the form shows.
+            iniTimer.Enabled = true;
             this.ctrl = ctrl;
             Text = title;
             this.ctrl.Dock = DockStyle.Fill;

@@ -53,7 +53,7 @@ namespace bridenex.olcus.core.DocumentationTools
                    
                 }
                 // value definition
-                else if ("param".Equals(childNode.Name.ToLower()))
+                else if ("eparam".Equals(childNode.Name.ToLower()))
                 {
                     sb.FontStyle(FontStyle.Italic).Append(childNode.Attributes["name"].Value);
                     sb.Append(" (");

@@ -6,6 +6,10 @@ using System.Windows.Forms;
 
 using bridenex.olcus.core;
 using bridenex.olcus.core.gui;
+using bridenex.olcus.core.pluginmanager;
+using bridenex.olcus.core.parser;
+using bridenex.olcus.core.DocumentationTools;
+using bridenex.support;
 
 
 namespace bridenex.olcus.core.gui
@@ -39,6 +43,63 @@ namespace bridenex.olcus.core.gui
       // The InitializeComponent() call is required for Windows Forms designer support.
       //
       InitializeComponent();      
+      cmdBrowsePath.Click += delegate { browsePluginPath(); };
+      cmdCreateQuickReference.Click += delegate { contextMenuStrip1.Show(cmdCreateQuickReference, 0, cmdCreateQuickReference.Height); };
+      textDocumentToolStripMenuItem.Click += delegate { createReference(new StrHelpGenerator().saveReference); };
+      openOfficeDocumentToolStripMenuItem.Click += delegate { createReference(new ODTHelpGenerator().saveReference); };
+    }
+
+    /// <summary>
+    /// Shows the plugin folder and every plugin with its properties, methods and events.
+    /// </summary>
+    private void showPlugins()
+    {
+      txtPluginPath.Text = PluginManager.get().getSearchSpace();
+      treePlugins.Nodes.Clear();
+      foreach (System.Type typ in PluginManager.get().getFunctionPlugins())
+      {
+        TreeNode plugin = treePlugins.Nodes.Add(typ.Name);
+        foreach (System.Reflection.PropertyInfo pi in PluginManager.getUsableProperties(typ))
+          plugin.Nodes.Add("Property " + pi.Name);
+        foreach (System.Reflection.MethodInfo mi in PluginManager.getUsableMethods(typ))
+          plugin.Nodes.Add("Method " + mi.Name + "(" + BodyParserFunctions.methodTypesToString(mi) + ")");
+        foreach (string evt in PluginManager.getEventNames(typ))
+          plugin.Nodes.Add("Event " + evt);
+      }
+      cmdCreateQuickReference.Enabled = true;
+    }
+
+    /// <summary>
+    /// Another plugin folder is kept in the config; a new plugin manager reads it.
+    /// </summary>
+    private void browsePluginPath()
+    {
+      FolderBrowserDialog dlg = new FolderBrowserDialog();
+      dlg.SelectedPath = txtPluginPath.Text;
+      if (dlg.ShowDialog(this) != DialogResult.OK)
+        return;
+      // The setting is relative to the application's folder.
+      System.Uri appDir = new System.Uri(System.AppDomain.CurrentDomain.BaseDirectory);
+      Config.get().setValue("Plugin-Dir", System.Uri.UnescapeDataString(appDir.MakeRelativeUri(new System.Uri(dlg.SelectedPath + "/")).ToString()));
+      new PluginManager().setConfig(Config.get());
+      showPlugins();
+    }
+
+    private void createReference(System.Action<string> saveReference)
+    {
+      if (saveFileDialog1.ShowDialog(this) != DialogResult.OK)
+        return;
+      progressBar1.Style = ProgressBarStyle.Marquee;
+      progressBar1.Visible = true;
+      Refresh();
+      try
+      {
+        saveReference(saveFileDialog1.FileName);
+      }
+      finally
+      {
+        progressBar1.Visible = false;
+      }
     }
     
     /// <summary>
@@ -216,6 +277,7 @@ namespace bridenex.olcus.core.gui
 		/// </summary>
 		public void doFormInit()
 		{
+      showPlugins();
       Refresh();
       // DoEvents runs queued messages on both sides of the sleep; without them the paint from
       // Refresh would not show until this method returned.
