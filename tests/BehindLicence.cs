@@ -32,6 +32,7 @@ namespace Olcus.Tests
 			{
 				if (output == null)
 				{
+					new Maintenance();
 					Directory.CreateDirectory(AppDomain.CurrentDomain.BaseDirectory + "plugins");
 					log = new Logger();
 					log.setLoglevel(Logger.DEBUG);

@@ -123,5 +123,99 @@ namespace Olcus.Tests
 			Assert.Contains("open [" + chosen + "]", log);
 			Assert.Contains("save []", log);
 		}
+
+		[Fact]
+		public void tableWindowShowsSavesAndRaisesItsEvents()
+		{
+			string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "olcus_table_" + Guid.NewGuid().ToString("N"));
+			System.IO.Directory.CreateDirectory(dir);
+			string csv = System.IO.Path.Combine(dir, "t.csv"), fwFile = System.IO.Path.Combine(dir, "fw.csv");
+			string auto = System.IO.Path.Combine(dir, "auto.csv"), evFile = System.IO.Path.Combine(dir, "ev.csv");
+			System.Net.Sockets.TcpListener peer = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+			peer.Start();
+			int port = ((System.Net.IPEndPoint)peer.LocalEndpoint).Port;
+			Thread server = new Thread(() =>
+			{
+				try
+				{
+					using (System.Net.Sockets.TcpClient c = peer.AcceptTcpClient())
+					{
+						byte[] lines = Encoding.ASCII.GetBytes("first\nsecond\n");
+						c.GetStream().Write(lines, 0, lines.Length);
+						Thread.Sleep(3000);
+					}
+				}
+				catch (Exception) {}
+			});
+			server.IsBackground = true;
+			server.Start();
+			Ui.start();
+			Task<string> run = Ui.runScript(
+				"declare\n" +
+				"t : PlgTurboTable(\"name\", \"value\")\n" +
+				"ev : TurboTable\n" +
+				"c : PlgSocketClient\n" +
+				"fw : PlgFileWriter\n" +
+				"global\n" +
+				"closed : integer = 0\n" +
+				"body\n" +
+				"t.setevent(windowClosed, onclose)\n" +
+				"t.setTitle(\"My table\")\n" +
+				"t.addColumn(\"extra\")\n" +
+				"t.addRow()\n" +
+				"t.setValue(\"name\", \"a\")\n" +
+				"t.setValue(1, \"1\")\n" +
+				"t.addRow()\n" +
+				"t.setValue(\"name\", \"b\")\n" +
+				"t.setValue(\"value\", \"2\")\n" +
+				"t.setRow(0)\n" +
+				"t.setValue(\"extra\", \"x\")\n" +
+				"t.setColSize(0, 80)\n" +
+				"t.setColAlign(\"value\", 2)\n" +
+				"t.autoSizeCol(\"extra\")\n" +
+				"t.autoSize()\n" +
+				"t.setFocusLastLine(true)\n" +
+				"t.saveToFile(\"" + csv + "\")\n" +
+				"t.saveToFile(\"" + csv + "\")\n" +
+				"fw.createFile(\"" + fwFile + "\")\n" +
+				"t.saveTableToFileWriter(fw)\n" +
+				"t.setRow(1)\n" +
+				"t.saveRowToFileWriter(fw)\n" +
+				"fw.close()\n" +
+				"t.activateAutosave(\"" + auto + "\", 100)\n" +
+				"system.sleep(400)\n" +
+				"t.deactivateAutosave()\n" +
+				"ev.connectEvent(c.getline)\n" +
+				"c.open(\"127.0.0.1\", " + port + ")\n" +
+				"system.sleep(1000)\n" +
+				"ev.saveToFile(\"" + evFile + "\")\n" +
+				"c.close()\n" +
+				"console.echo(\"saved\")\n" +
+				"while(closed == 0)\n system.sleep(50)\nwend\n" +
+				"console.echo(\"window closed\")\n" +
+				"end\n" +
+				"sub(\"onclose\")\n" +
+				"closed = 1\n" +
+				"return()\n");
+			bridenex.olcus.core.GfxTurboTable table = (bridenex.olcus.core.GfxTurboTable)waitForForm(f => f.Text == "My table");
+			DateTime until = DateTime.Now.AddSeconds(15);
+			while (!System.IO.File.Exists(evFile) && DateTime.Now < until)
+				Thread.Sleep(100);
+			Thread.Sleep(500);
+			ListView lv = Ui.field<ListView>(table, "listView1");
+			Assert.Equal(3, Ui.call(() => lv.Columns.Count));
+			Assert.Equal("a|1|x", Ui.call(() => lv.Items[0].SubItems[0].Text + "|" + lv.Items[0].SubItems[1].Text + "|" + lv.Items[0].SubItems[2].Text));
+			Ui.screenshot("/tmp/table.png");
+			Ui.call(() => table.Close());
+			string log = run.Result;
+			peer.Stop();
+			Assert.Contains("window closed", log);
+			Assert.Equal("name;value;extra\na;1;x\nb;2\n", System.IO.File.ReadAllText(csv));
+			Assert.Equal("name;value;extra\na;1;x\nb;2\n", System.IO.File.ReadAllText(csv + ".bak"));
+			Assert.Equal("name;value;extra\r\na;1;x\r\nb;2\r\nb;2\r\n", System.IO.File.ReadAllText(fwFile));
+			Assert.Equal("name;value;extra\na;1;x\nb;2\n", System.IO.File.ReadAllText(auto));
+			Assert.Equal("line\nfirst\nsecond\n", System.IO.File.ReadAllText(evFile));
+			System.IO.Directory.Delete(dir, true);
+		}
 	}
 }

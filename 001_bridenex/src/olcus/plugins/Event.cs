@@ -90,9 +90,13 @@ namespace bridenex.olcus.plugins
 			return (doWarnings==1);
 		}
 
+		/// <summary>
+		/// Tells the parent plugin as setCodeIDX does, so that it starts raising the event.
+		/// </summary>
 		public void setEventDelegate( EventDelegate dele )
 		{
 			delegateOverrides.Add( dele );
+			parent.eventWasInitialized( this );
 		}
 
 		public void clearEventDelegates()
