@@ -117,19 +117,23 @@ namespace Olcus.Tests
 		/// <summary>Parses the script text as a file, runs it to completion and returns the log lines it wrote.</summary>
 		public static string run(string script, int timeoutMs = 20000)
 		{
+			return runProgram(parse(script), timeoutMs);
+		}
+
+		/// <summary>Parses the script text as a file, as Maintenance.parse does.</summary>
+		public static Program parse(string script)
+		{
 			Parser pars = newParser();
 			string file = Path.Combine(Path.GetTempPath(), "olcus_" + Guid.NewGuid().ToString("N") + ".olc");
 			File.WriteAllText(file, script, System.Text.Encoding.Default);
-			Program prog;
 			try
 			{
-				prog = pars.parseFile(file);
+				return pars.parseFile(file);
 			}
 			finally
 			{
 				File.Delete(file);
 			}
-			return runProgram(prog, timeoutMs);
 		}
 
 		public static string runProgram(Program prog, int timeoutMs = 20000)

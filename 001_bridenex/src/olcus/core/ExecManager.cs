@@ -33,7 +33,7 @@ namespace bridenex.olcus.core
 
         bool running = false;
 
-        ArrayList breakpoints = null;
+        ArrayList breakpoints = new ArrayList();
 
         /// <summary>
         /// Creates a new exec manager instance for the program.
@@ -206,10 +206,6 @@ namespace bridenex.olcus.core
         #region breakpoints
 
         public void createBreakPointForLine(string strName, int lineno) {
-            // The list is created lazily, so callers that lock breakpoints before any breakpoint
-            // is added get a null lock target.
-            if (breakpoints == null)
-                breakpoints = new ArrayList();
             // Breakpoints made here use type 1 and -1 for the unused last field; removeBreakPoint
             // looks them up with the same -1.
             Breakpoint b = new Breakpoint(1, strName, lineno, -1);

@@ -95,6 +95,7 @@ namespace bridenex.olcus.core.debugger
             if (lv.Items.Count == 0)
             {
                 lv.SuspendLayout();
+                lv.Columns.Clear();
                 lv.Columns.Add("bp", 16, System.Windows.Forms.HorizontalAlignment.Left);
                 lv.Columns.Add("stream", 70, System.Windows.Forms.HorizontalAlignment.Left);
                 lv.Columns.Add("line", 32, System.Windows.Forms.HorizontalAlignment.Left);

@@ -134,8 +134,8 @@ namespace bridenex.olcus.core.debugger
         {
             ArrayList addExecs = new ArrayList();
 
-            /* remove not running executors from display */
-            foreach (TabPage tab in tabExecs.TabPages)
+            /* remove not running executors from display (from a copy, as removing changes the list) */
+            foreach (TabPage tab in new ArrayList(tabExecs.TabPages))
             {
                 DbgThread td = (DbgThread)tab.Tag;
                 if (!td.getExec().isRunning())

@@ -173,6 +173,8 @@ namespace bridenex.olcus.core.Variables.Planners
         {
             this.prog = prog;
             this.name = alias;
+            // The variable carries the name too, for the debugger's variable lists.
+            var.setName(alias);
             // Registration happens in the constructor, so every new PlanGlobal adds one entry to
             // the program's global list.
             place=prog.registerGlobalVar(var);
