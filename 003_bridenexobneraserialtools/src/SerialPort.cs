@@ -98,10 +98,11 @@ namespace bridenex.olcus.serialtools {
 		}
 
 		/// <summary>
-		/// Writes directly through the driver, bypassing sendBuffer and this class's newLine
-		/// setting.
+		/// Writes directly through the driver, bypassing sendBuffer, with the line end set by
+		/// setNewLine.
 		/// </summary>
 		public override void writeLine( string str ) {
+			serialPort1.NewLine = newLine;
 			serialPort1.WriteLine( str );
 		}
 

@@ -236,10 +236,10 @@ namespace bridenex.olcus.plugins {
         public OString NewLineMarker {
             set {
                 OString lineMarker = null;
-                // The value is only checked here: "unix" maps to a lone CR and "windows" to CR LF,
+                // The value is only checked here: "unix" maps to a lone LF and "windows" to CR LF,
                 // and any other name throws before anything is stored.
                 if ("unix".Equals(value.get().ToLower())) {
-                    lineMarker =  new OString("\x0D");
+                    lineMarker =  new OString("\x0A");
                 }
                 if ("windows".Equals(value.get().ToLower())) {
                     lineMarker = new OString("\x0D\x0A");
