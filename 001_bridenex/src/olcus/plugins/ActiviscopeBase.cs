@@ -95,8 +95,9 @@ namespace bridenex.olcus.plugins
 				
 		/// <summary>
 		/// Waits for a stored message of this type whose uid differs from the one stored at call
-		/// time, checking every 150 ms for up to the timeout (6000 ms). If the program stops
-		/// running, the loop ends and returns whatever is stored at that moment.
+		/// time (or for the first one, when none was stored), checking every 150 ms for up to the
+		/// timeout (6000 ms). If the program stops running, the loop ends and returns whatever is
+		/// stored at that moment.
 		/// </summary>
 		private ActiviscopeMessage pollMessage(Type typ)
 		{
@@ -105,7 +106,7 @@ namespace bridenex.olcus.plugins
 			
 			long breakTime=Environment.TickCount+timeout;
 			
-			while ((program.isRunning())&& ((curMsg=getLastMessageType(typ)).uid==lastMsg.uid)
+			while ((program.isRunning())&& ((curMsg=getLastMessageType(typ))==null || (lastMsg!=null && curMsg.uid==lastMsg.uid))
 				&& (Environment.TickCount<breakTime))
 				System.Threading.Thread.Sleep(150);
 			
@@ -157,10 +158,10 @@ namespace bridenex.olcus.plugins
 		
 		public OVoid pauseSampling()
 		{
-			// Argument 1 requests a pause, and the reply must echo 1 in its first byte.
+			// Argument 1 requests a pause, and the reply must echo 1 in its state byte (4).
 			postCommand('p',new byte[]{1});
 			 MSGPause msg=(MSGPause)pollMessage(typeof(MSGPause));
-			if (msg.data[0]!=1)
+			if (msg.data[4]!=1)
 				throw new Exception("Device failed to report paused sampling.");
 			return OVoid.getVoid();
 		}
@@ -240,7 +241,7 @@ namespace bridenex.olcus.plugins
 			// Argument 0 requests a resume, and the reply must echo 0.
 			postCommand('p',new byte[]{0});
 			 MSGPause msg=(MSGPause)pollMessage(typeof(MSGPause));
-			if (msg.data[0]!=0)
+			if (msg.data[4]!=0)
 				throw new Exception("Device failed to report paused sampling.");
 			return OVoid.getVoid();
 		}
@@ -262,7 +263,7 @@ namespace bridenex.olcus.plugins
 		public OVoid setTemperatureDelay(OInteger milis)
 		{
 			// Byte 0 selects the delay kind (0 temperature, 1 light), the same value the parser
-			// reads from payload byte 5. Only the first two bytes of the IntToBytes result are
+			// reads from reply byte 4. Only the first two bytes of the IntToBytes result are
 			// sent.
 			byte[] data=new byte[]{0,0,0};
 			byte[] delay=ActiviscopeMessage.IntToBytes(milis.getInt());

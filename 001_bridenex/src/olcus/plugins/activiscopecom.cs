@@ -151,11 +151,11 @@ namespace bridenex.olcus.plugins
 				case 'D':
 					checkLen(7,len,rmsg);
 					byte[] parms=Tools.hexStringToByte(rmsg);
-					// Payload byte 5 tells a temperature delay reply (0) from a light delay reply
+					// Payload byte 4 tells a temperature delay reply (0) from a light delay reply
 					// (1).
-					if (parms[5]==0)
+					if (parms[4]==0)
 						return new MSGDelayTemp(this,parms);
-					else if (parms[5]==1)
+					else if (parms[4]==1)
 						return new MSGDelayLight(this,parms);
 					else
 						throw new Exception("Unknown delay type encountered.");

@@ -202,13 +202,13 @@ namespace bridenex.olcus.core.plugins.ActiviScope {
 		}
 
 		/// <summary>
-		/// Only a first byte of exactly 1 means paused. Every other value, including 2, reports
+		/// Only a state byte (4) of exactly 1 means paused. Every other value, including 2, reports
 		/// inactive.
 		/// </summary>
 		public override void raiseEvent() {
 			ActPause bevt = new ActPause();
 			this.prepareParam(bevt);
-			bevt.active = (bridenex.olcus.core.variables.OBoolean) new OBoolean((this.data[0] == 1));
+			bevt.active = (bridenex.olcus.core.variables.OBoolean) new OBoolean((this.data[4] == 1));
 			this.parent.evtPauseStatus.raise(bevt);
 		}
 

@@ -19,9 +19,9 @@ namespace bridenex.olcus.core.plugins.ActiviScope
             prepareParam(lightEvt);
             lightEvt.lightvalue = new bridenex.olcus.core.variables.OInteger(getLight());
             // The script event is raised before the display is signalled; both read the same
-            // value.
+            // value. The display is optional.
             parent.evtLight.raise(lightEvt);
-            parent.disp.signalLight(getTimeStamp(), getLight());
+            if (parent.disp != null) parent.disp.signalLight(getTimeStamp(), getLight());
         }
     }
 }

@@ -33,7 +33,7 @@ namespace bridenex.olcus.core.plugins.ActiviScope
             // the display.
             player.tempvalue=new bridenex.olcus.core.variables.OInteger((long)getTemp());
             parent.evtTemp.raise(player);
-            parent.disp.signalTemp(getTimeStamp(), getTemp());
+            if (parent.disp != null) parent.disp.signalTemp(getTimeStamp(), getTemp());
         }
     }
 }
