@@ -151,6 +151,8 @@ namespace Olcus.Tests
 				}
 				System.Threading.Thread.Sleep(20);
 			}
+			// the program's plugins are torn down, as Maintenance does before the next program
+			prog.destroy();
 			string got = output.since(start);
 			File.AppendAllText("/tmp/olcus_test.log", "=====\n" + got);
 			return got;

@@ -85,6 +85,7 @@ namespace Olcus.Tests
 			waitFor(() => maint.pollCompletion());
 			Assert.True(maint.pollCompletion());
 			Ui.call(() => wrapper.Close());
+			maint.destroyProgram();
 		}
 	}
 }

@@ -14,18 +14,20 @@ namespace Olcus.Tests
 	public static class Ui
 	{
 		private static Form main = null;
+		private static Thread thread = null;
 
 		public static void start()
 		{
 			lock (typeof(Ui))
 			{
-				if (main != null)
+				// the refused start's Application.Exit ends the loop: then a new one starts
+				if (main != null && thread.IsAlive)
 				{
 					new DecouplerManager(main);
 					return;
 				}
 				ManualResetEvent ready = new ManualResetEvent(false);
-				Thread t = new Thread(() =>
+				thread = new Thread(() =>
 				{
 					main = new Form();
 					IntPtr h = main.Handle;
@@ -33,9 +35,9 @@ namespace Olcus.Tests
 					ready.Set();
 					Application.Run();
 				});
-				t.SetApartmentState(ApartmentState.STA);
-				t.IsBackground = true;
-				t.Start();
+				thread.SetApartmentState(ApartmentState.STA);
+				thread.IsBackground = true;
+				thread.Start();
 				ready.WaitOne();
 			}
 		}

@@ -27,7 +27,8 @@ namespace Olcus.Tests
 						return f;
 				Thread.Sleep(50);
 			}
-			throw new TimeoutException("window did not open");
+			string forms = Ui.call(() => { string s = ""; foreach (Form f in Application.OpenForms) s += f.GetType().Name + "/" + f.Text + "/" + f.Visible + "; "; return s; });
+			throw new TimeoutException("window did not open: " + forms);
 		}
 
 		private static string dump(Control c, string indent = "")
@@ -58,17 +59,18 @@ namespace Olcus.Tests
 			});
 			Assert.Contains("typed Olcus", run.Result);
 
-			// a stopped script closes the box and ends
-			run = Ui.runScript(
-				"global\n" +
-				"f : integer = 0\n" +
-				"s : string = \"\"\n" +
-				"body\n" +
-				"f = fork()\n" +
-				"if(f == 1)\n system.sleep(1500)\n system.exit()\nelse\n s = system.inputBox()\n console.echo(\"not reached\")\nendif\n");
-			box = (SingleInputBox)waitForForm(f => f is SingleInputBox);
-			Assert.DoesNotContain("not reached", run.Result);
+			// the main window's Stop closes the box and ends the script
+			Maintenance maint = new Maintenance();
+			maint.log = bridenex.support.Logger.get();
+			maint.prog = BehindLicence.parse("body\nsystem.inputBox()\nconsole.echo(\"not reached\")\n");
+			int mark = BehindLicence.output.mark();
+			maint.runProgram(false);
+			box = (SingleInputBox)waitForForm(f => f is SingleInputBox && f.Text == "Please enter Data:");
+			maint.stop();
+			maint.pollCompetionWait();
+			maint.destroyProgram();
 			Assert.False(Ui.call(() => box.Visible));
+			Assert.DoesNotContain("not reached", BehindLicence.output.since(mark));
 		}
 
 		[Fact]
