@@ -154,7 +154,6 @@ namespace Olcus.Tests
 			// the program's plugins are torn down, as Maintenance does before the next program
 			prog.destroy();
 			string got = output.since(start);
-			File.AppendAllText("/tmp/olcus_test.log", "=====\n" + got);
 			return got;
 		}
 	}

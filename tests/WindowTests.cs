@@ -184,6 +184,10 @@ namespace Olcus.Tests
 				"t.setRow(1)\n" +
 				"t.saveRowToFileWriter(fw)\n" +
 				"fw.close()\n" +
+				"onexception(badinterval)\n" +
+				"t.activateAutosave(\"" + auto + "\", 0)\n" +
+				"label(badinterval)\n" +
+				"console.echo(\"autosave refused: \" + lastexception())\n" +
 				"t.activateAutosave(\"" + auto + "\", 100)\n" +
 				"system.sleep(400)\n" +
 				"t.deactivateAutosave()\n" +
@@ -212,6 +216,8 @@ namespace Olcus.Tests
 			string log = run.Result;
 			peer.Stop();
 			Assert.Contains("window closed", log);
+			Assert.DoesNotContain("autosave refused: Exception has been thrown by the target", log);
+			Assert.Contains("autosave refused: ", log);
 			Assert.Equal("name;value;extra\na;1;x\nb;2\n", System.IO.File.ReadAllText(csv));
 			Assert.Equal("name;value;extra\na;1;x\nb;2\n", System.IO.File.ReadAllText(csv + ".bak"));
 			Assert.Equal("name;value;extra\r\na;1;x\r\nb;2\r\nb;2\r\n", System.IO.File.ReadAllText(fwFile));

@@ -25,10 +25,15 @@ namespace bridenex.olcus.decoupler
             {
                 retr = method.Invoke(obj, parms);
             }
-            catch (Exception e)
+            catch (TargetInvocationException e)
             {
                 // Catching here keeps the exception from escaping on the UI thread; it is stored
-                // for checkException to rethrow on the calling thread.
+                // for checkException to rethrow on the calling thread, unwrapped from the
+                // reflection call so that the caller sees the real message.
+                execp = e.InnerException;
+            }
+            catch (Exception e)
+            {
                 execp = e;
             }
         }
