@@ -12,13 +12,6 @@ namespace Olcus.Tests
 	/// <summary>The debugger window on a paused run, driven through its controls.</summary>
 	public class DebuggerTests
 	{
-		private static void waitFor(Func<bool> done)
-		{
-			DateTime until = DateTime.Now.AddSeconds(10);
-			while (!done() && DateTime.Now < until)
-				Thread.Sleep(50);
-		}
-
 		[Fact]
 		public void stepBreakpointVariablesAndStop()
 		{
@@ -37,7 +30,7 @@ namespace Olcus.Tests
 				"console.echo(\"done \" + i)\n");
 			Ui.call(() => maint.debug());
 			FormWrapper wrapper = null;
-			waitFor(() => Ui.call(() =>
+			Ui.waitFor(() => Ui.call(() =>
 			{
 				foreach (Form f in Application.OpenForms)
 					if (f is FormWrapper && f.Text == "Olcus.net Debugger")
@@ -46,7 +39,7 @@ namespace Olcus.Tests
 			}));
 			Debugger dbg = (Debugger)wrapper.getWrappedControl();
 			TabControl execs = Ui.field<TabControl>(dbg, "tabExecs");
-			waitFor(() => Ui.call(() => execs.TabPages.Count) == 1);
+			Ui.waitFor(() => Ui.call(() => execs.TabPages.Count) == 1);
 			Assert.Contains(maint.prog.getName(), Ui.call(() => Ui.field<System.Windows.Forms.Label>(dbg, "lblName").Text));
 			DbgThread thread = Ui.call(() => (DbgThread)execs.TabPages[0].Tag);
 			ListView source = Ui.field<ListView>(thread, "lvwSourceCode");
@@ -60,7 +53,7 @@ namespace Olcus.Tests
 			}
 			Assert.Equal("4", currentLine());
 			Ui.call(() => Ui.field<Button>(dbg, "cmdStep").PerformClick());
-			waitFor(() => currentLine() == "5");
+			Ui.waitFor(() => currentLine() == "5");
 			Assert.Equal("5", currentLine());
 
 			// a breakpoint in line 7 stops the run there, before i = 4
@@ -73,16 +66,16 @@ namespace Olcus.Tests
 				Ui.field<ToolStripMenuItem>(thread, "addBreakpointToolStripMenuItem").PerformClick();
 				Ui.field<Button>(dbg, "cmdPlay").PerformClick();
 			});
-			waitFor(() => currentLine() == "7");
+			Ui.waitFor(() => currentLine() == "7");
 			Assert.Equal("7", currentLine());
 			Assert.Equal(1, Ui.call(() => Ui.field<ListView>(dbg, "lvwBreakPoints").Items.Count));
 			ListView globals = Ui.field<ListView>(dbg, "lvwGlobals");
-			waitFor(() => Ui.call(() => globals.Items.Count > 0 && globals.Items[0].SubItems[2].Text == "3"));
+			Ui.waitFor(() => Ui.call(() => globals.Items.Count > 0 && globals.Items[0].SubItems[2].Text == "3"));
 			Assert.Equal("i=3", Ui.call(() => globals.Items[0].SubItems[1].Text + "=" + globals.Items[0].SubItems[2].Text));
 			Ui.screenshot("/tmp/debugger.png");
 
 			Ui.call(() => Ui.field<Button>(dbg, "cmdStop").PerformClick());
-			waitFor(() => maint.pollCompletion());
+			Ui.waitFor(() => maint.pollCompletion());
 			Assert.True(maint.pollCompletion());
 			Ui.call(() => wrapper.Close());
 			maint.destroyProgram();

@@ -215,23 +215,9 @@ namespace Olcus.Tests
 		[Fact]
 		public void pluginCallsPropertiesAndEvents()
 		{
-			TcpListener peer = new TcpListener(IPAddress.Loopback, 0);
-			peer.Start();
-			int port = ((IPEndPoint)peer.LocalEndpoint).Port;
-			Thread server = new Thread(() =>
-			{
-				try
-				{
-					using (TcpClient c = peer.AcceptTcpClient())
-					{
-						byte[] hello = System.Text.Encoding.ASCII.GetBytes("hello line\n");
-						c.GetStream().Write(hello, 0, hello.Length);
-						Thread.Sleep(1000);
-					}
-				}
-				catch (SocketException) {}
-			});
-			server.Start();
+			int port;
+			TcpListener peer = SocketTests.listen(out port);
+			SocketTests.serve(peer, (r, w) => { w.Write("hello line\n"); Thread.Sleep(1000); });
 			try
 			{
 				string log = run(
@@ -263,7 +249,6 @@ namespace Olcus.Tests
 			finally
 			{
 				peer.Stop();
-				server.Join();
 			}
 		}
 

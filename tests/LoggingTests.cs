@@ -14,13 +14,6 @@ namespace Olcus.Tests
 	/// <summary>The Logger's outputs, the feedback report and the settings.</summary>
 	public class LoggingTests
 	{
-		private static void waitFor(Func<bool> done)
-		{
-			DateTime until = DateTime.Now.AddSeconds(10);
-			while (!done() && DateTime.Now < until)
-				Thread.Sleep(50);
-		}
-
 		[Fact]
 		public void textBoxAndListBoxShowTheLinesTheirLevelLetsThroughAndTrim()
 		{
@@ -35,10 +28,10 @@ namespace Olcus.Tests
 			log.addOutput(lbOut);
 			log.log(Logger.ERROR, "shown error");
 			log.log(Logger.WARNING, "hidden warning");
-			waitFor(() => Ui.call(() => lb.Items.Count) == 2);
+			Ui.waitFor(() => Ui.call(() => lb.Items.Count) == 2);
 			Assert.StartsWith("---- new Day:", Ui.call(() => (string)lb.Items[0]));
 			Assert.Matches(@"^\d\d:\d\d:\d\d \[error\]:shown error$", Ui.call(() => (string)lb.Items[1]));
-			waitFor(() => Ui.call(() => tb.Text).Contains("shown error"));
+			Ui.waitFor(() => Ui.call(() => tb.Text).Contains("shown error"));
 			Assert.DoesNotContain("hidden warning", Ui.call(() => tb.Text));
 
 			// with room for 20 lines, an overfull box drops its oldest 2
@@ -46,9 +39,9 @@ namespace Olcus.Tests
 			typeof(LogOutToListbox).GetField("maxItems", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(lbOut, 20);
 			for (int i = 0; i < 22; i++)
 				log.log(Logger.ERROR, "line " + i);
-			waitFor(() => Ui.call(() => tb.Text).Contains("line 21"));
+			Ui.waitFor(() => Ui.call(() => tb.Text).Contains("line 21"));
 			log.log(Logger.ERROR, "last line");
-			waitFor(() => Ui.call(() => tb.Text).Contains("last line") && Ui.call(() => lb.Items.Count) == 21);
+			Ui.waitFor(() => Ui.call(() => tb.Text).Contains("last line") && Ui.call(() => lb.Items.Count) == 21);
 			string text = Ui.call(() => tb.Text);
 			Assert.DoesNotContain("new Day", text);
 			Assert.Contains("line 0", text);
@@ -98,7 +91,7 @@ namespace Olcus.Tests
 			Config cfg = new Config("Olcus");
 			try
 			{
-				waitFor(() => { try { new TcpClient("127.0.0.1", port).Close(); return true; } catch (SocketException) { return false; } });
+				Ui.waitFor(() => { try { new TcpClient("127.0.0.1", port).Close(); return true; } catch (SocketException) { return false; } });
 				File.Delete(temp);
 				cfg.setValue("Feedback-Server", "http://127.0.0.1:" + port + "/feedback.php");
 				string title;

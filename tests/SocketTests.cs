@@ -10,7 +10,7 @@ namespace Olcus.Tests
 	/// <summary>The socket plugins against peers on loopback that the tests run.</summary>
 	public class SocketTests
 	{
-		private static TcpListener listen(out int port)
+		internal static TcpListener listen(out int port)
 		{
 			TcpListener l = new TcpListener(IPAddress.Loopback, 0);
 			l.Start();
@@ -19,7 +19,7 @@ namespace Olcus.Tests
 		}
 
 		/// <summary>Serves one connection on a background thread; a stopped listener ends it.</summary>
-		private static Thread serve(TcpListener l, Action<StreamReader, StreamWriter> talk)
+		internal static Thread serve(TcpListener l, Action<StreamReader, StreamWriter> talk)
 		{
 			Thread t = new Thread(() =>
 			{

@@ -52,6 +52,14 @@ namespace Olcus.Tests
 			main.Invoke(a);
 		}
 
+		/// <summary>Waits up to ten seconds for a condition.</summary>
+		public static void waitFor(Func<bool> done)
+		{
+			DateTime until = DateTime.Now.AddSeconds(10);
+			while (!done() && DateTime.Now < until)
+				Thread.Sleep(50);
+		}
+
 		/// <summary>Waits until a form of type T is open and returns it.</summary>
 		public static T find<T>(int timeoutMs = 10000) where T : Form
 		{
