@@ -77,6 +77,9 @@ namespace Olcus.Tests
 			Ui.call(() => Ui.field<Button>(dbg, "cmdStop").PerformClick());
 			Ui.waitFor(() => maint.pollCompletion());
 			Assert.True(maint.pollCompletion());
+			// the ended executor's tab goes
+			Ui.waitFor(() => Ui.call(() => execs.TabPages.Count) == 0);
+			Assert.Equal(0, Ui.call(() => execs.TabPages.Count));
 			Ui.call(() => wrapper.Close());
 			maint.destroyProgram();
 		}
