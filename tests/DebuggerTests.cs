@@ -74,6 +74,22 @@ namespace Olcus.Tests
 			Assert.Equal("i=3", Ui.call(() => globals.Items[0].SubItems[1].Text + "=" + globals.Items[0].SubItems[2].Text));
 			Ui.screenshot("/tmp/debugger.png");
 
+			// one command forward
+			ListView micro = Ui.field<ListView>(thread, "lvwMicroCode");
+			// this program only goes forward: the current command is the last one marked
+			Func<int> currentCommand = () => Ui.call(() =>
+			{
+				int last = -1;
+				foreach (ListViewItem item in micro.Items)
+					if (item.Selected)
+						last = item.Index;
+				return last;
+			});
+			int before = currentCommand();
+			Ui.call(() => Ui.field<Button>(dbg, "cmdMicroStep").PerformClick());
+			Ui.waitFor(() => currentCommand() == before + 1);
+			Assert.Equal(before + 1, currentCommand());
+
 			Ui.call(() => Ui.field<Button>(dbg, "cmdStop").PerformClick());
 			Ui.waitFor(() => maint.pollCompletion());
 			Assert.True(maint.pollCompletion());

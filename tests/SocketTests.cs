@@ -83,6 +83,50 @@ namespace Olcus.Tests
 			}
 		}
 
+		/// <summary>The shared byte, word and long writes and reads, low byte first.</summary>
+		[Fact]
+		public void binaryWritesAndReads()
+		{
+			int port;
+			TcpListener l = listen(out port);
+			byte[] got = new byte[7];
+			serve(l, (r, w) =>
+			{
+				for (int i = 0; i < 7; i++)
+					got[i] = (byte)r.BaseStream.ReadByte();
+				w.BaseStream.Write(got, 0, 7);
+				w.Write("tail\n");
+			});
+			try
+			{
+				string log = BehindLicence.run(
+					"declare\n" +
+					"c : PlgSocketClient\n" +
+					"global\n" +
+					"b : integer = 0\n" +
+					"w : integer = 0\n" +
+					"n : integer = 0\n" +
+					"s : string = \"\"\n" +
+					"body\n" +
+					"c.open(\"127.0.0.1\", " + port + ")\n" +
+					"c.writeByte(1)\n" +
+					"c.writeWord(515)\n" +
+					"c.writeLong(67438087)\n" +
+					"b = c.readByte()\n" +
+					"w = c.readWord()\n" +
+					"n = c.readLong()\n" +
+					"s = c.readline()\n" +
+					"console.echo(\"read \" + b + \" \" + w + \" \" + n + \" \" + s)\n" +
+					"c.close()\n");
+				Assert.Equal(new byte[] { 1, 3, 2, 7, 6, 5, 4 }, got);
+				Assert.Contains("read 1 515 67438087 tail", log);
+			}
+			finally
+			{
+				l.Stop();
+			}
+		}
+
 		[Fact]
 		public void simpleServerTalksToOneClientAndTurnsAwayTheSecond()
 		{
