@@ -52,6 +52,8 @@ namespace AODL.Document.TextDocuments
 				+ "</manifest:manifest>";
 			using (ZipOutputStream zip = new ZipOutputStream(File.Create(path)))
 			{
+				// plain zip entries, as OpenDocument readers expect
+				zip.UseZip64 = UseZip64.Off;
 				byte[] mime = Encoding.ASCII.GetBytes("application/vnd.oasis.opendocument.text");
 				Crc32 crc = new Crc32();
 				crc.Update(mime);

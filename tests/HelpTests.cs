@@ -56,6 +56,9 @@ namespace Olcus.Tests
 			{
 				Assert.Equal("mimetype", zip[0].Name);
 				Assert.Equal(CompressionMethod.Stored, zip[0].CompressionMethod);
+				// plain zip entries: OpenDocument readers refuse Zip64 ones
+				foreach (ZipEntry e in zip)
+					Assert.True(e.Version <= 20, e.Name);
 				Assert.NotNull(zip.GetEntry("META-INF/manifest.xml"));
 				string content;
 				using (StreamReader r = new StreamReader(zip.GetInputStream(zip.GetEntry("content.xml"))))
