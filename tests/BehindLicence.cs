@@ -33,6 +33,7 @@ namespace Olcus.Tests
 				if (output == null)
 				{
 					new Maintenance();
+					// where getSearchSpace looks: BaseDirectory + Plugin-Dir
 					Directory.CreateDirectory(AppDomain.CurrentDomain.BaseDirectory + "plugins");
 					log = new Logger();
 					log.setLoglevel(Logger.DEBUG);
@@ -49,20 +50,13 @@ namespace Olcus.Tests
 			}
 		}
 
-		private static void setField(object obj, string name, object value)
+		/// <summary>A field of obj's class or of one of its bases.</summary>
+		private static FieldInfo field(object obj, string name)
 		{
 			FieldInfo fi = null;
 			for (Type t = obj.GetType(); fi == null && t != null; t = t.BaseType)
 				fi = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-			fi.SetValue(obj, value);
-		}
-
-		private static object getField(object obj, string name)
-		{
-			FieldInfo fi = null;
-			for (Type t = obj.GetType(); fi == null && t != null; t = t.BaseType)
-				fi = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-			return fi.GetValue(obj);
+			return fi;
 		}
 
 		/// <summary>The Parser's constructor without its licence lines.</summary>
@@ -74,7 +68,7 @@ namespace Olcus.Tests
 			pars.prog = new Program();
 			pars.prog.setParser(pars);
 			Hashtable sections = new Hashtable();
-			setField(pars, "sectionPlugins", sections);
+			field(pars, "sectionPlugins").SetValue(pars, sections);
 			foreach (ParseSectionPlugin p in PluginManager.get().getParserSectionPlugins())
 			{
 				p.setParent(pars);
@@ -96,7 +90,7 @@ namespace Olcus.Tests
 		/// <summary>ParseSectionDeclare.init as createObject does it, less PlgSystem's licence call.</summary>
 		private static void declareDefaults(ParseSectionDeclare decl, Parser pars)
 		{
-			Hashtable aliases = (Hashtable)getField(decl, "objectAliases");
+			Hashtable aliases = (Hashtable)field(decl, "objectAliases").GetValue(decl);
 			foreach (Type klass in PluginManager.get().getSystemDefaultPlugins())
 			{
 				string alias = PluginManager.removePLG(klass.Name).ToLower();
