@@ -234,7 +234,7 @@ namespace bridenex.olcus.core
 
         public bool checkBreakpoint(Command cmd) {
             // Without breakpoints no check or lock is done, keeping the per-command cost low.
-            if (breakpoints == null)
+            if (breakpoints.Count == 0)
                 return false;
             lock (breakpoints)
             {
@@ -251,8 +251,6 @@ namespace bridenex.olcus.core
         #endregion
 
         public void displayBreakpoints(ListView lvi) {
-            if (breakpoints == null)
-                return;
             lock (breakpoints)
             {
                 // The list view is cleared and refilled while the lock is held, so it shows one
