@@ -163,28 +163,15 @@ namespace Olcus.Tests
 				"inc(motions)\n" +
 				"return()\n");
 			bridenex.olcus.plugins.serial.DlgSimSerialPort dlg = Ui.find<bridenex.olcus.plugins.serial.DlgSimSerialPort>();
-			ListView incoming = Ui.field<ListView>(dlg, "lvwIncoming");
-			DateTime until = DateTime.Now.AddSeconds(10);
-			while (Ui.call(() => incoming.Items.Count) == 0 && DateTime.Now < until)
-				Thread.Sleep(50);
-			Assert.Equal("l0\n", Ui.call(() => incoming.Items[0].SubItems[1].Text));
-			Action<string> reply = text => Ui.call(() =>
-			{
-				bridenex.olcus.core.DataInput input = Ui.field<bridenex.olcus.core.DataInput>(dlg, "dataInput1");
-				input.setFormat(1);
-				input.setText(text);
-				Ui.field<ComboBox>(dlg, "cmdNewLine").SelectedItem = @"\n";
-				Ui.field<Button>(dlg, "cmdSend").PerformClick();
-			});
+			Assert.Equal("l0\n", Ui.firstIncoming(dlg)[0]);
+			Action<string> reply = text => Ui.sendFromSimulator(dlg, 1, text);
 			reply("L600000bb8012c");
 			reply("R80000100000000001");
 			reply("R80000110000000003");
 			Thread.Sleep(300);
 			reply("Zgarbage");
 			bridenex.olcus.core.plugins.ActiviScope.ActiviscopeDisplay display = Ui.find<bridenex.olcus.core.plugins.ActiviScope.ActiviscopeDisplay>();
-			until = DateTime.Now.AddSeconds(5);
-			while (Ui.call(() => Ui.field<TextBox>(display, "txtLight").Text) != "300" && DateTime.Now < until)
-				Thread.Sleep(100);
+			Ui.waitFor(() => Ui.call(() => Ui.field<TextBox>(display, "txtLight").Text) == "300");
 			Assert.Equal("300", Ui.call(() => Ui.field<TextBox>(display, "txtLight").Text));
 			Ui.screenshot("/tmp/activiscope.png");
 			string log = run.Result;

@@ -95,9 +95,7 @@ namespace Olcus.Tests
 				new FormWrapper(dlg, "Plugins").Show();
 				return Ui.field<TreeView>(dlg, "treePlugins");
 			});
-			DateTime until = DateTime.Now.AddSeconds(10);
-			while (Ui.call(() => tree.Nodes.Count) == 0 && DateTime.Now < until)
-				System.Threading.Thread.Sleep(100);
+			Ui.waitFor(() => Ui.call(() => tree.Nodes.Count) > 0);
 			Ui.screenshot("/tmp/plugins.png");
 			string all = Ui.call(() =>
 			{

@@ -157,22 +157,10 @@ namespace Olcus.Tests
 				"got = l\n" +
 				"return()\n");
 			bridenex.olcus.plugins.serial.DlgSimSerialPort dlg = Ui.find<bridenex.olcus.plugins.serial.DlgSimSerialPort>();
-			System.Windows.Forms.ListView incoming = Ui.field<System.Windows.Forms.ListView>(dlg, "lvwIncoming");
-			DateTime until = DateTime.Now.AddSeconds(10);
-			while (Ui.call(() => incoming.Items.Count) == 0 && DateTime.Now < until)
-				Thread.Sleep(50);
-			Assert.Equal("to the device\n|74 6f 20 74 68 65 20 64 65 76 69 63 65 0a", Ui.call(() => incoming.Items[0].SubItems[1].Text + "|" + incoming.Items[0].SubItems[2].Text));
-			Action<int, string> send = (format, text) => Ui.call(() =>
-			{
-				bridenex.olcus.core.DataInput input = Ui.field<bridenex.olcus.core.DataInput>(dlg, "dataInput1");
-				input.setFormat(format);
-				input.setText(text);
-				Ui.field<System.Windows.Forms.ComboBox>(dlg, "cmdNewLine").SelectedItem = @"\n";
-				Ui.field<System.Windows.Forms.Button>(dlg, "cmdSend").PerformClick();
-			});
-			send(1, "typed text");
+			Assert.Equal(new[] { "to the device\n", "74 6f 20 74 68 65 20 64 65 76 69 63 65 0a" }, Ui.firstIncoming(dlg));
+			Ui.sendFromSimulator(dlg, 1, "typed text");
 			Thread.Sleep(500);
-			send(0, "414243");
+			Ui.sendFromSimulator(dlg, 0, "414243");
 			Ui.screenshot("/tmp/serialsim.png");
 			string log = run.Result;
 			Assert.Contains("typed typed text", log);

@@ -215,19 +215,9 @@ namespace Olcus.Tests
 				"line = sim.readline()\n" +
 				"console.echo(\"typed \" + line)\n");
 			bridenex.olcus.plugins.sockets.DlgSimSocket dlg = Ui.find<bridenex.olcus.plugins.sockets.DlgSimSocket>();
-			System.Windows.Forms.ListView incoming = Ui.field<System.Windows.Forms.ListView>(dlg, "lvwIncoming");
-			DateTime until = DateTime.Now.AddSeconds(10);
-			while (Ui.call(() => incoming.Items.Count) == 0 && DateTime.Now < until)
-				Thread.Sleep(50);
-			Assert.Equal("to the dialog\n", Ui.call(() => incoming.Items[0].SubItems[1].Text));
+			Assert.Equal("to the dialog\n", Ui.firstIncoming(dlg)[0]);
 			Assert.Contains("9999", Ui.call(() => dlg.Text));
-			Ui.call(() =>
-			{
-				Ui.field<bridenex.olcus.core.DataInput>(dlg, "dataInput1").setText("from the dialog");
-				System.Windows.Forms.ComboBox nl = Ui.field<System.Windows.Forms.ComboBox>(dlg, "cmdNewLine");
-				nl.SelectedItem = @"\n";
-				Ui.field<System.Windows.Forms.Button>(dlg, "cmdSend").PerformClick();
-			});
+			Ui.sendFromSimulator(dlg, 1, "from the dialog");
 			Ui.screenshot("/tmp/socketsim.png");
 			Assert.Contains("typed from the dialog", run.Result);
 		}

@@ -86,6 +86,27 @@ namespace Olcus.Tests
 			return (T)obj.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(obj);
 		}
 
+		/// <summary>The text and hex columns of a simulator dialog's first incoming row, once it is there.</summary>
+		public static string[] firstIncoming(Form simulator)
+		{
+			ListView incoming = field<ListView>(simulator, "lvwIncoming");
+			waitFor(() => call(() => incoming.Items.Count) > 0);
+			return call(() => new[] { incoming.Items[0].SubItems[1].Text, incoming.Items[0].SubItems[2].Text });
+		}
+
+		/// <summary>Types data into a simulator dialog (format 0 hex, 1 text) and sends it with a "\n".</summary>
+		public static void sendFromSimulator(Form simulator, int format, string text)
+		{
+			call(() =>
+			{
+				bridenex.olcus.core.DataInput input = field<bridenex.olcus.core.DataInput>(simulator, "dataInput1");
+				input.setFormat(format);
+				input.setText(text);
+				field<ComboBox>(simulator, "cmdNewLine").SelectedItem = @"\n";
+				field<Button>(simulator, "cmdSend").PerformClick();
+			});
+		}
+
 		/// <summary>Runs a script on another thread while the test drives its windows.</summary>
 		public static Task<string> runScript(string script)
 		{
