@@ -1,12 +1,12 @@
 using System;
-using System.CodeDom.Compiler;
 using System.IO;
 using System.Reflection;
+using System.Reflection.Emit;
 using bridenex.olcus.core.licensing;
 using bridenex.olcus.core.parser;
 using bridenex.olcus.core.pluginmanager;
+using bridenex.olcus.core.variables;
 using bridenex.support;
-using Microsoft.CSharp;
 using Xunit;
 
 namespace Olcus.Tests
@@ -58,13 +58,25 @@ namespace Olcus.Tests
 		{
 			BehindLicence.setUp();
 			string dll = Path.Combine(PluginManager.get().getSearchSpace(), "OlcusTestPlugin.dll");
-			CompilerParameters cp = new CompilerParameters(new[] { typeof(bridenex.olcus.plugins.Plugin).Assembly.Location, "System.dll" }, dll);
-			CompilerResults cr = new CSharpCodeProvider().CompileAssemblyFromSource(cp,
-				"namespace ext { public class PlgGreeter : bridenex.olcus.plugins.Plugin {\n" +
-				" public override string getSignature() { return \"unsigned\"; }\n" +
-				" public bridenex.olcus.core.variables.OString greet(bridenex.olcus.core.variables.OString who) {\n" +
-				"  return new bridenex.olcus.core.variables.OString(\"hello \" + who.get()); } } }\n");
-			Assert.Empty(cr.Errors);
+			// the plugin DLL is emitted in this process: PlgGreeter, unsigned, greet(who) returns "hello " + who
+			AssemblyBuilder asm = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("OlcusTestPlugin"),
+				AssemblyBuilderAccess.Save, Path.GetDirectoryName(dll));
+			TypeBuilder type = asm.DefineDynamicModule("OlcusTestPlugin", "OlcusTestPlugin.dll")
+				.DefineType("ext.PlgGreeter", TypeAttributes.Public, typeof(bridenex.olcus.plugins.Plugin));
+			type.DefineDefaultConstructor(MethodAttributes.Public);
+			ILGenerator il = type.DefineMethod("getSignature", MethodAttributes.Public | MethodAttributes.Virtual | MethodAttributes.HideBySig,
+				typeof(string), Type.EmptyTypes).GetILGenerator();
+			il.Emit(OpCodes.Ldstr, "unsigned");
+			il.Emit(OpCodes.Ret);
+			il = type.DefineMethod("greet", MethodAttributes.Public, typeof(OString), new[] { typeof(OString) }).GetILGenerator();
+			il.Emit(OpCodes.Ldstr, "hello ");
+			il.Emit(OpCodes.Ldarg_1);
+			il.Emit(OpCodes.Callvirt, typeof(OString).GetMethod("get"));
+			il.Emit(OpCodes.Call, typeof(string).GetMethod("Concat", new[] { typeof(string), typeof(string) }));
+			il.Emit(OpCodes.Newobj, typeof(OString).GetConstructor(new[] { typeof(string) }));
+			il.Emit(OpCodes.Ret);
+			type.CreateType();
+			asm.Save("OlcusTestPlugin.dll");
 			try
 			{
 				new PluginManager();
