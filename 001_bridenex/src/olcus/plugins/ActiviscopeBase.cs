@@ -94,14 +94,16 @@ namespace bridenex.olcus.plugins
 		
 				
 		/// <summary>
-		/// Waits for a stored message of this type whose uid differs from the one stored at call
-		/// time (or for the first one, when none was stored), checking every 150 ms for up to the
+		/// Posts the command, then waits for a stored message of this type whose uid differs from
+		/// the one stored before posting (or for the first one, when none was stored), so a reply
+		/// that comes in at once is not taken for the old one; checking every 150 ms for up to the
 		/// timeout (6000 ms). If the program stops running, the loop ends and returns whatever is
 		/// stored at that moment.
 		/// </summary>
-		private ActiviscopeMessage pollMessage(Type typ)
+		private ActiviscopeMessage pollMessage(Type typ, char cmd, byte[] data)
 		{
 			ActiviscopeMessage lastMsg=getLastMessageType(typ);
+			postCommand(cmd,data);
 			ActiviscopeMessage curMsg=null;
 			
 			long breakTime=Environment.TickCount+timeout;
@@ -118,49 +120,42 @@ namespace bridenex.olcus.plugins
 		// COMMANDS //
 		public OString getHardwareVersion()
 		{
-			postCommand('v',new byte[]{});
-			MSGVersion msg=(MSGVersion)pollMessage(typeof(MSGVersion));
+			MSGVersion msg=(MSGVersion)pollMessage(typeof(MSGVersion),'v',new byte[]{});
 			return new OString(msg.getVersion());
 		}
 		
 		public OInteger getTimeStamp()
 		{
-			postCommand('c',new byte[]{});
-			MSGTimestamp msg=(MSGTimestamp)pollMessage(typeof(MSGTimestamp));
+			MSGTimestamp msg=(MSGTimestamp)pollMessage(typeof(MSGTimestamp),'c',new byte[]{});
 			return new OInteger(msg.getTimeStamp());
 		}
 	
 		public OInteger setFilter(OInteger filterMask)
 		{
-			postCommand('f', ActiviscopeMessage.IntToBytes(filterMask.getInt()));
-			MSGFilter msg=(MSGFilter)pollMessage(typeof(MSGFilter));
+			MSGFilter msg=(MSGFilter)pollMessage(typeof(MSGFilter),'f', ActiviscopeMessage.IntToBytes(filterMask.getInt()));
 			return new OInteger(msg.getFilterInt());
 		}
 		public OString setFilter(OString filterMask)
 		{
-			postCommand('f', ActiviscopeMessage.StringToBytes(filterMask.get()));
-			MSGFilter msg=(MSGFilter)pollMessage(typeof(MSGFilter));
+			MSGFilter msg=(MSGFilter)pollMessage(typeof(MSGFilter),'f', ActiviscopeMessage.StringToBytes(filterMask.get()));
 			return new OString(msg.getFilter());
 		}
 		
 		public OInteger getSampleInt()
 		{
-			postCommand('r', new byte[]{});
-			MSGSample msg=(MSGSample)pollMessage(typeof(MSGSample));
+			MSGSample msg=(MSGSample)pollMessage(typeof(MSGSample),'r', new byte[]{});
 			return new OInteger(msg.getSampleInt());
 		}
 		public OString getSample()
 		{
-			postCommand('r', new byte[]{});
-			MSGSample msg=(MSGSample)pollMessage(typeof(MSGSample));
+			MSGSample msg=(MSGSample)pollMessage(typeof(MSGSample),'r', new byte[]{});
 			return new OString(msg.getSample());
 		}
 		
 		public OVoid pauseSampling()
 		{
 			// Argument 1 requests a pause, and the reply must echo 1 in its state byte (4).
-			postCommand('p',new byte[]{1});
-			 MSGPause msg=(MSGPause)pollMessage(typeof(MSGPause));
+			MSGPause msg=(MSGPause)pollMessage(typeof(MSGPause),'p',new byte[]{1});
 			if (msg.data[4]!=1)
 				throw new Exception("Device failed to report paused sampling.");
 			return OVoid.getVoid();
@@ -239,8 +234,7 @@ namespace bridenex.olcus.plugins
 		public OVoid resumeSampling()
 		{
 			// Argument 0 requests a resume, and the reply must echo 0.
-			postCommand('p',new byte[]{0});
-			 MSGPause msg=(MSGPause)pollMessage(typeof(MSGPause));
+			MSGPause msg=(MSGPause)pollMessage(typeof(MSGPause),'p',new byte[]{0});
 			if (msg.data[4]!=0)
 				throw new Exception("Device failed to report paused sampling.");
 			return OVoid.getVoid();
@@ -248,15 +242,13 @@ namespace bridenex.olcus.plugins
 		
 		public OInteger getLight()
 		{
-			postCommand('l',new byte[]{});
-			MSGLight msg=(MSGLight)pollMessage(typeof(MSGLight));
+			MSGLight msg=(MSGLight)pollMessage(typeof(MSGLight),'l',new byte[]{});
 			return new OInteger(msg.getLight());
 		}
 		
 		public OInteger getTemperature()
 		{
-			postCommand('t',new byte[]{});
-			MSGTemperature msg=(MSGTemperature)pollMessage(typeof(MSGTemperature));
+			MSGTemperature msg=(MSGTemperature)pollMessage(typeof(MSGTemperature),'t',new byte[]{});
 			return new OInteger(msg.getTemp());
 		}
 		
@@ -269,8 +261,7 @@ namespace bridenex.olcus.plugins
 			byte[] delay=ActiviscopeMessage.IntToBytes(milis.getInt());
 			data[1]=delay[0];
 			data[2]=delay[1];
-			postCommand('d',data);
-			MSGDelayTemp msg=(MSGDelayTemp)pollMessage(typeof(MSGDelayTemp));
+			MSGDelayTemp msg=(MSGDelayTemp)pollMessage(typeof(MSGDelayTemp),'d',data);
 			// The device echoes the stored delay, and a mismatch is treated as a failure.
 			if (msg.getDelay()!=milis.get())
 				throw new Exception("Device failed to report changed temperature delay.");
@@ -283,8 +274,7 @@ namespace bridenex.olcus.plugins
 			byte[] delay=ActiviscopeMessage.IntToBytes(milis.getInt());
 			data[1]=delay[0];
 			data[2]=delay[1];
-			postCommand('d',data);
-			MSGDelayLight msg=(MSGDelayLight)pollMessage(typeof(MSGDelayLight));
+			MSGDelayLight msg=(MSGDelayLight)pollMessage(typeof(MSGDelayLight),'d',data);
 			if (msg.getDelay()!=milis.get())
 				throw new Exception("Device failed to report changed light delay.");
 			return OVoid.getVoid();			
