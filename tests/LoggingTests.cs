@@ -118,6 +118,41 @@ namespace Olcus.Tests
 			}
 		}
 
+		/// <summary>Two executors logging at once, with phone-home's file output as the start adds it.</summary>
+		[Fact]
+		public void forkedExecutorsLogTogetherThroughPhoneHome()
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "olcus_" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			bridenex.olcus.core.Program prog = BehindLicence.parse(
+				"global\n" +
+				"f : integer = 0\n" +
+				"body\n" +
+				"f = fork()\n" +
+				"gosub(\"loop\")\n" +
+				"end\n" +
+				"sub(\"loop\")\n" +
+				"new(i:integer)\n" +
+				"i = 0\n" +
+				"while(i < 2000)\n console.echo(\"line \" + i)\n inc(i)\nwend\n" +
+				"console.echo(\"done\")\n" +
+				"return()\n");
+			Logger log = new Logger();
+			log.addOutput(BehindLicence.output);
+			log.addOutput(new LogOutPhoneHome(Path.Combine(dir, "temp.dbg")));
+			log.makeGlobal();
+			try
+			{
+				string got = BehindLicence.runProgram(prog, 120000);
+				Assert.DoesNotContain("[critical]", got);
+				Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(got, @"\]:done\n").Count);
+			}
+			finally
+			{
+				Directory.Delete(dir, true);
+			}
+		}
+
 		[Fact]
 		public void settingsAndEncryptionRoundTrips()
 		{

@@ -11,7 +11,6 @@ namespace bridenex.support
 	/// </summary>	
 	public class LogOutPhoneHome : LogOutput
 	{
-		StreamWriter sw = null;
 		String fname = "debuglog.dbg";
 		String phoneHomeServer = "http://localhost/phone.php";
 		String app="generic";
@@ -37,20 +36,24 @@ namespace bridenex.support
 
 		public override void output(int lvl, string msg)
 		{
-			try{
-				if (File.Exists(fname)) 
-					sw = File.AppendText(fname);
-				else 
-					sw = File.CreateText(fname);
+			// one writer at a time: executors on other threads log through the same file
+			lock(this) {
+				StreamWriter sw = null;
+				try{
+					if (File.Exists(fname)) 
+						sw = File.AppendText(fname);
+					else 
+						sw = File.CreateText(fname);
 
-				if (lvl<localLevel)  {
-					sw.WriteLine(Encrypter.get().encrypt(msg));
+					if (lvl<localLevel)  {
+						sw.WriteLine(Encrypter.get().encrypt(msg));
+					}
+				}catch(Exception e) {
+					throw e;
+				}finally {
+					sw.Flush();
+					sw.Close();
 				}
-			}catch(Exception e) {
-				throw e;
-			}finally {
-				sw.Flush();
-				sw.Close();
 			}
 		}
 
