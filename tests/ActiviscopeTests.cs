@@ -163,7 +163,7 @@ namespace Olcus.Tests
 				"inc(motions)\n" +
 				"return()\n");
 			bridenex.olcus.plugins.serial.DlgSimSerialPort dlg = Ui.find<bridenex.olcus.plugins.serial.DlgSimSerialPort>();
-			Assert.Equal("l0\n", Ui.firstIncoming(dlg)[0]);
+			Assert.Equal("l0\n", Ui.incomingRow(dlg, 0)[0]);
 			Action<string> reply = text => Ui.sendFromSimulator(dlg, 1, text);
 			reply("L600000bb8012c");
 			reply("R80000100000000001");

@@ -157,7 +157,7 @@ namespace Olcus.Tests
 				"got = l\n" +
 				"return()\n");
 			bridenex.olcus.plugins.serial.DlgSimSerialPort dlg = Ui.find<bridenex.olcus.plugins.serial.DlgSimSerialPort>();
-			Assert.Equal(new[] { "to the device\n", "74 6f 20 74 68 65 20 64 65 76 69 63 65 0a" }, Ui.firstIncoming(dlg));
+			Assert.Equal(new[] { "to the device\n", "74 6f 20 74 68 65 20 64 65 76 69 63 65 0a" }, Ui.incomingRow(dlg, 0));
 			Ui.sendFromSimulator(dlg, 1, "typed text");
 			Thread.Sleep(500);
 			Ui.sendFromSimulator(dlg, 0, "414243");

@@ -142,6 +142,8 @@ namespace Olcus.Tests
 					try { c1 = new TcpClient("127.0.0.1", port); }
 					catch (SocketException) { Thread.Sleep(50); }
 				}
+				if (c1 == null)
+					return;
 				StreamWriter w = new StreamWriter(c1.GetStream());
 				w.Write("hi\n");
 				w.Flush();
@@ -154,10 +156,11 @@ namespace Olcus.Tests
 			peer.Start();
 			string log = BehindLicence.run(
 				"declare\n" +
-				"s : PlgSimpleSocketServer(" + port + ")\n" +
+				"s : PlgSimpleSocketServer(1)\n" +
 				"global\n" +
 				"line : string = \"\"\n" +
 				"body\n" +
+				"s.setPort(" + port + ")\n" +
 				"s.open()\n" +
 				"line = s.readline()\n" +
 				"s.writeLine(\"got \" + line)\n" +
@@ -212,10 +215,16 @@ namespace Olcus.Tests
 				"body\n" +
 				"sim.open()\n" +
 				"sim.writeLine(\"to the dialog\")\n" +
+				"sim.writeByte(66)\n" +
+				"sim.writeWord(515)\n" +
+				"sim.writeLong(67438087)\n" +
 				"line = sim.readline()\n" +
 				"console.echo(\"typed \" + line)\n");
 			bridenex.olcus.plugins.sockets.DlgSimSocket dlg = Ui.find<bridenex.olcus.plugins.sockets.DlgSimSocket>();
-			Assert.Equal("to the dialog\n", Ui.firstIncoming(dlg)[0]);
+			Assert.Equal("to the dialog\n", Ui.incomingRow(dlg, 0)[0]);
+			Assert.Equal("42", Ui.incomingRow(dlg, 1)[1]);
+			Assert.Equal("03 02", Ui.incomingRow(dlg, 2)[1]);
+			Assert.Equal("07 06 05 04", Ui.incomingRow(dlg, 3)[1]);
 			Assert.Contains("9999", Ui.call(() => dlg.Text));
 			Ui.sendFromSimulator(dlg, 1, "from the dialog");
 			Ui.screenshot("/tmp/socketsim.png");

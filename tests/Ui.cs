@@ -86,12 +86,12 @@ namespace Olcus.Tests
 			return (T)obj.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(obj);
 		}
 
-		/// <summary>The text and hex columns of a simulator dialog's first incoming row, once it is there.</summary>
-		public static string[] firstIncoming(Form simulator)
+		/// <summary>The text and hex columns of a simulator dialog's incoming row, once it is there.</summary>
+		public static string[] incomingRow(Form simulator, int row)
 		{
 			ListView incoming = field<ListView>(simulator, "lvwIncoming");
-			waitFor(() => call(() => incoming.Items.Count) > 0);
-			return call(() => new[] { incoming.Items[0].SubItems[1].Text, incoming.Items[0].SubItems[2].Text });
+			waitFor(() => call(() => incoming.Items.Count) > row);
+			return call(() => new[] { incoming.Items[row].SubItems[1].Text, incoming.Items[row].SubItems[2].Text });
 		}
 
 		/// <summary>Types data into a simulator dialog (format 0 hex, 1 text) and sends it with a "\n".</summary>

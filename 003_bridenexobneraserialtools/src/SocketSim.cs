@@ -28,6 +28,11 @@ namespace bridenex.olcus.serialtools {
 			return ret;
 		}
 
+		protected override void checkPort() {
+			if( display == null )
+				throw new System.Exception("Simulated socket is not open");
+		}
+
 		public override void write( byte[] data, int start, int length ) {
 			display.writeData( data, start, length );
 		}

@@ -42,6 +42,12 @@ namespace bridenex.olcus.plugins.sockets
             this.port = port;
         }
 
+        public override OVoid setPort(OInteger port)
+        {
+            this.port = new OInteger(port.get());
+            return OVoid.getVoid();
+        }
+
         public OVoid open()
         {
             
