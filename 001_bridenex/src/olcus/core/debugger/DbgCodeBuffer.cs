@@ -103,9 +103,10 @@ namespace bridenex.olcus.core.debugger
                 lv.Items.Clear();
                 foreach (System.Windows.Forms.ListViewItem lvi in globlines)
                 {
-                    // Rows are cloned because a ListViewItem can belong to only one ListView. This
-                    // lets the buffer's rows be shown in several views.
-                    System.Windows.Forms.ListViewItem src = (System.Windows.Forms.ListViewItem)lvi.Clone();
+                    // Rows are copied because a ListViewItem can belong to only one ListView. This
+                    // lets the buffer's rows be shown in several views. The copy is built anew:
+                    // Mono draws no sub-items of a Clone().
+                    System.Windows.Forms.ListViewItem src = new System.Windows.Forms.ListViewItem(new string[] { lvi.Text, lvi.SubItems[1].Text, lvi.SubItems[2].Text, lvi.SubItems[3].Text });
                     lv.Items.Add(src);
                 }
                 lv.ResumeLayout();
