@@ -126,6 +126,15 @@ namespace Olcus.Tests
 		/// the error event, an unanswered query times out, and a driver of another kind is refused.
 		/// </summary>
 		[Fact]
+		public void displayAverageKeepsItsFraction()
+		{
+			bridenex.olcus.core.plugins.ActiviScope.AVGBuf avg = new bridenex.olcus.core.plugins.ActiviScope.AVGBuf(4);
+			avg.add(1);
+			avg.add(2);
+			Assert.Equal(1.5, avg.getAverage());
+		}
+
+		[Fact]
 		public void simulatorRepliesDisplayMalformedLinesAndTimeOut()
 		{
 			Ui.start();

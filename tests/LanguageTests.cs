@@ -50,6 +50,8 @@ namespace Olcus.Tests
 				"if(a == 1 and b == 3)\n console.echo(\"and wrong\")\nendif\n" +
 				"if(a == 2 or b == 2)\n console.echo(\"or ok\")\nendif\n" +
 				"if(not(a == 2))\n console.echo(\"not ok\")\nendif\n" +
+				"if(not b * 0)\n console.echo(\"not product ok\")\nendif\n" +
+				"console.echo(\"q=\" + string.left(\"ab\\\"\", 2))\n" +
 				"if(a != b)\n console.echo(\"ne ok\")\nendif\n" +
 				"inc(a)\n" +
 				"dec(c)\n" +
@@ -62,6 +64,8 @@ namespace Olcus.Tests
 			Assert.DoesNotContain("and wrong", log);
 			Assert.Contains("or ok", log);
 			Assert.Contains("not ok", log);
+			Assert.Contains("not product ok", log);
+			Assert.Contains("q=ab", log);
 			Assert.Contains("ne ok", log);
 			Assert.Contains("a=2 c=3", log);
 		}
@@ -96,10 +100,10 @@ namespace Olcus.Tests
 				"r = gosub(\"fact\", 5)\n" +
 				"console.echo(\"fact=\" + r)\n" +
 				"end\n" +
-				"sub(\"twice\", n:integer)\n" +
-				"new(t:integer)\n" +
-				"t = n * 2\n" +
-				"return(t)\n" +
+				"sub(\"twice\", subn:integer)\n" +
+				"new(newt:integer)\n" +
+				"newt = subn * 2\n" +
+				"return(newt)\n" +
 				"sub(\"fact\", n:integer)\n" +
 				"new(m:integer)\n" +
 				"new(k:integer)\n" +
@@ -146,6 +150,22 @@ namespace Olcus.Tests
 		}
 
 		[Fact]
+		public void decimalStringsReadTheSameInEveryCulture()
+		{
+			System.Globalization.CultureInfo saved = System.Globalization.CultureInfo.DefaultThreadCurrentCulture;
+			System.Globalization.CultureInfo.DefaultThreadCurrentCulture = new System.Globalization.CultureInfo("de-DE");
+			try
+			{
+				string log = run("global\ns : string = \"1.5\"\nf : float = 0\nbody\nf = s\nf = f * 2\nconsole.echo(\"f=\" + f)\n");
+				Assert.Contains("f=3\n", log);
+			}
+			finally
+			{
+				System.Globalization.CultureInfo.DefaultThreadCurrentCulture = saved;
+			}
+		}
+
+		[Fact]
 		public void uncaughtErrorIsLoggedWithItsLine()
 		{
 			string log = run(
@@ -189,6 +209,10 @@ namespace Olcus.Tests
 			string log = BehindLicence.output.since(mark);
 			Assert.Equal(2, log.Split(new[] { "i=3" }, StringSplitOptions.None).Length - 1);
 			Assert.DoesNotContain("i=13", log);
+			// a torn-down program is not run again
+			maint.destroyProgram();
+			maint.runProgram(false);
+			Assert.Contains("Exception:Parse a program first, please.", BehindLicence.output.since(mark));
 		}
 
 		[Fact]
@@ -278,6 +302,7 @@ namespace Olcus.Tests
 		[InlineData("body\nwhile(1 == 1)\nconsole.echo(\"x\")\n")]
 		[InlineData("body\ngoto(nowhere)\n")]
 		[InlineData("body\nlabel(a)\nlabel(a)\n")]
+		[InlineData("global\na : array\nbody\nconsole.echo(string.left(\"abc\", a))\n")]
 		public void structuralErrorsStopTheParse(string script)
 		{
 			Assert.ThrowsAny<Exception>(() => run(script));

@@ -68,6 +68,15 @@ namespace Olcus.Tests
 				typeof(string), Type.EmptyTypes).GetILGenerator();
 			il.Emit(OpCodes.Ldstr, "unsigned");
 			il.Emit(OpCodes.Ret);
+			// create() counts its calls in the static field "created"
+			FieldBuilder created = type.DefineField("created", typeof(int), FieldAttributes.Public | FieldAttributes.Static);
+			il = type.DefineMethod("create", MethodAttributes.Public | MethodAttributes.Virtual | MethodAttributes.HideBySig,
+				typeof(void), Type.EmptyTypes).GetILGenerator();
+			il.Emit(OpCodes.Ldsfld, created);
+			il.Emit(OpCodes.Ldc_I4_1);
+			il.Emit(OpCodes.Add);
+			il.Emit(OpCodes.Stsfld, created);
+			il.Emit(OpCodes.Ret);
 			il = type.DefineMethod("greet", MethodAttributes.Public, typeof(OString), new[] { typeof(OString) }).GetILGenerator();
 			il.Emit(OpCodes.Ldstr, "hello ");
 			il.Emit(OpCodes.Ldarg_1);
@@ -84,6 +93,8 @@ namespace Olcus.Tests
 				string script = "declare\ng : Greeter\nbody\nconsole.echo(g.greet(\"world\"))\n";
 				Exception e = Assert.ThrowsAny<Exception>(() => BehindLicence.run(script));
 				Assert.Contains("Invalid Signature for Plugin g(PlgGreeter)", e.Message);
+				// refused before its create hook ran
+				Assert.Equal(0, PluginManager.get().getFunctionTypeByName("PlgGreeter").GetField("created").GetValue(null));
 
 				Config.get().setValue("unsafe", "true");
 				Parser pars = BehindLicence.newParser();

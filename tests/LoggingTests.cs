@@ -21,7 +21,7 @@ namespace Olcus.Tests
 			TextBox tb = Ui.call(() => new TextBox { Multiline = true });
 			ListBox lb = Ui.call(() => new ListBox());
 			Logger log = new Logger();
-			log.setLoglevel(Logger.WARNING);
+			log.setLoglevel(Logger.ERROR);
 			LogOutToTextBox tbOut = Ui.call(() => new LogOutToTextBox(tb));
 			LogOutToListbox lbOut = Ui.call(() => new LogOutToListbox(lb));
 			log.addOutput(tbOut);

@@ -223,7 +223,7 @@ namespace Olcus.Tests
 			Assert.Contains("[info]:rotate now", text);
 			Assert.Contains("[error]:an error", text);
 			Assert.DoesNotContain("a debug line", text);
-			Assert.DoesNotContain("plain info", text);
+			Assert.Contains("[info]:plain info", text);
 			string[] zips = Directory.GetFiles(dir, "script.log*.gz");
 			Assert.Single(zips);
 			using (ZipFile zip = new ZipFile(zips[0]))

@@ -85,7 +85,7 @@ namespace Olcus.Tests
 			using (Pty pty = new Pty())
 			{
 				uint[] seen = null;
-				string first = null, second = null;
+				string first = null, second = null, third = null;
 				Thread device = new Thread(() =>
 				{
 					first = pty.readLine();
@@ -93,6 +93,7 @@ namespace Olcus.Tests
 					pty.write("echo " + first + "\n");
 					second = pty.readLine();
 					pty.write("pushed " + second.TrimEnd((char)13) + "\r\n");
+					third = pty.readLine();
 				});
 				device.IsBackground = true;
 				device.Start();
@@ -111,7 +112,9 @@ namespace Olcus.Tests
 					"ser.Databits = 7\n" +
 					"ser.Handshake = \"none\"\n" +
 					"ser.open()\n" +
-					"ser.writeLine(\"hello\")\n" +
+					"ser.setAutoFlush(false)\n" +
+					"ser.write(\"hel\")\n" +
+					"ser.writeLine(\"lo\")\n" +
 					"line = ser.readline()\n" +
 					"console.echo(\"answer \" + line)\n" +
 					"ser.NewLineMarker = \"windows\"\n" +
@@ -119,6 +122,8 @@ namespace Olcus.Tests
 					"ser.writeLine(\"again\")\n" +
 					"while(got == \"\")\n system.sleep(20)\nwend\n" +
 					"console.echo(\"event \" + got)\n" +
+					"ser.write(\"bye\")\n" +
+					"ser.writeByte(10)\n" +
 					"ser.close()\n" +
 					"end\n" +
 					"sub(\"online\", l:string)\n" +
@@ -127,6 +132,9 @@ namespace Olcus.Tests
 				Assert.Contains("answer echo hello", log);
 				Assert.Contains("event pushed again\n", log);
 				Assert.Equal("again\r", second);
+				// buffered bytes go out before a line, and on close
+				Assert.True(device.Join(5000));
+				Assert.Equal("bye", third);
 				// a pty keeps CS8 without parity whatever is set; stop bits and speed do show
 				const uint CSTOPB = 0x40, B115200 = 0x1002;
 				Assert.Equal(CSTOPB, seen[0] & CSTOPB);

@@ -191,6 +191,11 @@ namespace Olcus.Tests
 				"t.activateAutosave(\"" + auto + "\", 100)\n" +
 				"system.sleep(400)\n" +
 				"t.deactivateAutosave()\n" +
+				"onexception(badpath)\n" +
+				"t.activateAutosave(\"" + dir + "/none/auto.csv\", 100)\n" +
+				"system.sleep(400)\n" +
+				"t.deactivateAutosave()\n" +
+				"label(badpath)\n" +
 				"ev.connectEvent(c.getline)\n" +
 				"c.open(\"127.0.0.1\", " + port + ")\n" +
 				"system.sleep(1000)\n" +
@@ -218,6 +223,8 @@ namespace Olcus.Tests
 			Assert.Contains("window closed", log);
 			Assert.DoesNotContain("autosave refused: Exception has been thrown by the target", log);
 			Assert.Contains("autosave refused: ", log);
+			// a failed autosave tick is logged, and the window goes on
+			Assert.Contains("[critical]:Could not find a part of the path", log);
 			Assert.Equal("name;value;extra\na;1;x\nb;2\n", System.IO.File.ReadAllText(csv));
 			Assert.Equal("name;value;extra\na;1;x\nb;2\n", System.IO.File.ReadAllText(csv + ".bak"));
 			Assert.Equal("name;value;extra\r\na;1;x\r\nb;2\r\nb;2\r\n", System.IO.File.ReadAllText(fwFile));

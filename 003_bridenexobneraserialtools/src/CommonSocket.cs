@@ -119,11 +119,12 @@ namespace bridenex.olcus.serialtools {
 			}
 			catch( Exception ex ) {
 				// An IOException closes the connection before being rethrown; other exceptions are
-				// swallowed.
+				// rethrown as they are.
 				if( typeof(IOException).IsAssignableFrom( ex.GetType() ) ) {
 					close();
 					throw ex;
 				}
+				throw;
 			}
 		}
 

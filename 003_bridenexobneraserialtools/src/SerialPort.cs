@@ -98,10 +98,11 @@ namespace bridenex.olcus.serialtools {
 		}
 
 		/// <summary>
-		/// Writes directly through the driver, bypassing sendBuffer, with the line end set by
-		/// setNewLine.
+		/// Sends what sendBuffer holds first, then writes directly through the driver, with the
+		/// line end set by setNewLine.
 		/// </summary>
 		public override void writeLine( string str ) {
+			flush();
 			serialPort1.NewLine = newLine;
 			serialPort1.WriteLine( str );
 		}
@@ -117,10 +118,11 @@ namespace bridenex.olcus.serialtools {
 		}
 
 		/// <summary>
-		/// The receive thread is joined first so it stops reading; the driver close then runs on
-		/// its own thread and this call returns without waiting for it.
+		/// What sendBuffer holds is sent first. The receive thread is joined so it stops reading;
+		/// the driver close then runs on its own thread and this call returns without waiting for it.
 		/// </summary>
 		public override void close() {
+			flush();
 			stopThread();
 			System.Threading.Thread closeThread = new Thread( new ThreadStart(this.doTheActualClose) );
 			closeThread.Start();

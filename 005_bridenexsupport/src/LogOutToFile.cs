@@ -45,7 +45,7 @@ namespace bridenex.support {
 		}
 		public override void output(int lvl, string msg)
 		{
-			if (lvl<parent.getLogLevel()) {
+			if (lvl<=parent.getLogLevel()) {
 				sw.WriteLine(msg);
 				// Flushed so that the size check below sees every line written.
 				sw.Flush();

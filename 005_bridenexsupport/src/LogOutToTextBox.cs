@@ -53,7 +53,7 @@ namespace bridenex.support
 
 
 		public override void output(int lvl, String msg) {
-			if (lvl<parent.getLogLevel()) {
+			if (lvl<=parent.getLogLevel()) {
 				try {
 					Monitor.Enter(buffer);				
 					buffer.Add(msg);

@@ -47,7 +47,7 @@ namespace bridenex.support
 
 
 		public override void output(int lvl, String msg) {
-			if (lvl<parent.getLogLevel()) {
+			if (lvl<=parent.getLogLevel()) {
 				Monitor.Enter(buffer);
 				buffer.Add(msg);
 				Monitor.Exit(buffer);

@@ -62,7 +62,6 @@ namespace bridenex.support
 					//check if we have an escape character
 					if (toSearch[i]==Convert.ToChar(@"\")) {
 						//inc i because we also have to skip the next character
-						skipchar=true;
 						i++;
 					}
 				} //endfor

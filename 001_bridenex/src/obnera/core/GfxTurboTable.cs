@@ -229,9 +229,10 @@ namespace bridenex.olcus.core
                 // Taken before resizing, so the view scrolls only when the row count actually
                 // changed.
                 bool needsLastUpdate = listView1.Items.Count != parent.Rows.Count;
-                // If rows were removed, all items are dropped and recreated as blanks; rows not
-                // flagged Changed then stay empty until they change again.
-                if (listView1.Items.Count > parent.Rows.Count) listView1.Items.Clear();
+                // If rows were removed, all items are dropped and recreated, and every row is
+                // filled again, changed or not.
+                bool rebuilt = listView1.Items.Count > parent.Rows.Count;
+                if (rebuilt) listView1.Items.Clear();
                 while (listView1.Items.Count < parent.Rows.Count)
                 {
                     ListViewItem lvi = new ListViewItem();
@@ -239,7 +240,7 @@ namespace bridenex.olcus.core
                 }
                 for (int i = 0; i < parent.Rows.Count; i++)
                 {
-                    if (parent.Rows[i].Changed) updateRow(i);
+                    if (rebuilt || parent.Rows[i].Changed) updateRow(i);
                 }
                 // Only when the plugin asks for it and at least one item exists, since
                 // EnsureVisible(-1) would throw.
@@ -350,7 +351,15 @@ namespace bridenex.olcus.core
 
         private void tmrAutosave_Tick(object sender, EventArgs e)
         {
-            if(autoSaveFileName != null) parent.saveToFile(autoSaveFileName);
+            // A failed save is logged; it must not escape the timer's handler on every tick.
+            try
+            {
+                if(autoSaveFileName != null) parent.saveToFile(autoSaveFileName);
+            }
+            catch (Exception ex)
+            {
+                Logger.get().logException(ex);
+            }
         }
 
         private void tmrUpdate_Tick(object sender, EventArgs e)

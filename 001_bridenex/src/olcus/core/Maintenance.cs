@@ -344,13 +344,16 @@ namespace bridenex.olcus.core
 
 		public void destroyProgram() 
 		{
+			// Both are cleared, so neither a failed parse nor debug() goes on with the old ones.
 			if (execman!=null)
 			{
 				execman.killAll();
+				execman=null;
 			}
 
 			if (prog!=null)
 				prog.destroy();
+			prog=null;
 		}
 
 		/// <summary>

@@ -78,13 +78,13 @@ namespace bridenex.olcus.core.parser {
             // finished.
             obj.setProgram(prog);
             obj.setAlias(alias);
+            // Skipped in unsafe mode. A failed check throws before the plugin's create and
+            // license hooks run, and before it is added to the program or the alias table.
+            if(!pars.isUnsafe()) checkSigned(obj);
             obj.create();
             obj.creationFinished();
             obj.checkLicense();
 
-            // Skipped in unsafe mode. A failed check throws after the plugin was created but
-            // before it is added to the program or the alias table.
-            if(!pars.isUnsafe()) checkSigned(obj);
             prog.addObject(obj);
             objectAliases.Add(alias, obj);
 

@@ -51,7 +51,7 @@ namespace bridenex.olcus.core.variables
 			else if (typeof(OLong).Equals(type))
 				set(((OLong)source).get());
 			else if (typeof(OString).Equals(type))
-				set(double.Parse(((OString)source).get()));
+				set(double.Parse(((OString)source).get(), System.Globalization.CultureInfo.CreateSpecificCulture("en-us")));
 			else if (typeof(OBoolean).Equals(type))
 			{
 				OBoolean bool0 = (OBoolean)source;

@@ -86,6 +86,11 @@ namespace bridenex.olcus.core.commands
                 OString biDest = (OString)destVar;
                 biDest.set(bValue);
             }
+            else if (cmdType == ArrayCmdType.doExtract)
+            {
+                OString bsIdx = (OString)idx.retrieveVariable(exec, typeof(OString));
+                destVar.set(arrayArr.get(bsIdx.get()));
+            }
             else if (cmdType == ArrayCmdType.doRemove)
             {
                 OString bsIdx = (OString)idx.retrieveVariable(exec, typeof(OString));

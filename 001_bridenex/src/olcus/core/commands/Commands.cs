@@ -150,7 +150,9 @@ namespace bridenex.olcus.core.commands {
 					var1 = (OVariable) OVariable.instanceClass(varDest.GetType());
 					var1.set(olvar);
 				}
-				if (!var2.GetType().Equals(varDest.GetType())) {
+				// The second operand is copied as well when it is the destination itself, which
+				// the implicit set below would overwrite.
+				if (!var2.GetType().Equals(varDest.GetType()) || var2 == varDest) {
 					OVariable olvar = var2;
 					var2 = (OVariable) OVariable.instanceClass(varDest.GetType());
 					var2.set(olvar);

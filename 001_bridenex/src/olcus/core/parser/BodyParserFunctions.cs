@@ -264,9 +264,11 @@ namespace bridenex.olcus.core.parser
                                 OVariable pi = (OVariable)OVariable.instanceClass(pis[i].ParameterType);
                                 OVariable pa = (OVariable)OVariable.instanceClass(paraArray[i]);
                                 // Example: identical types score 10, plus 5 if compatible; a
-                                // merely convertible type scores 5.
+                                // merely convertible type scores 5; any other type disqualifies
+                                // the overload.
                                 if (pi.GetType().Equals(pa.GetType())) ok += 10;
                                 if (OVarConverter.get().isCompatible(pa, pi)) ok += 5;
+                                else if (!pi.GetType().Equals(pa.GetType())) go = true;
                             }
                         }
                     }

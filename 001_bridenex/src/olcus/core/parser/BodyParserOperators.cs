@@ -88,9 +88,9 @@ namespace bridenex.olcus.core.parser
 			object right=arr[op.idx+1];
 			string exprString="not "+right;
 
-			// Exact type test: a PlanTemp left here by an earlier reduction is not a Plan itself,
-			// so this branch sends it to parseLine as a null string.
-			if (!typeof(Plan).Equals(right.GetType()))
+			// An operand already reduced into a Plan (a PlanTemp, say) is used as it is. Only raw
+			// strings are parsed.
+			if (!typeof(Plan).IsAssignableFrom(right.GetType()))
 				right=pars.parseLine(right as string);
 			Plan rightop=(Plan)right;
 			if (rightop is PlanVoid)

@@ -37,6 +37,11 @@ namespace bridenex.olcus.core.parser
         {
 			Plan ret = null;
 		
+			// A local's name is tried first, so one beginning with sub, gosub, return or new
+			// still resolves.
+			ret = checkForSubLocalVariable( line );
+			if( ret != null ) return ret;
+
 			// Check for Sub      
 			string lineLower = line.ToLower();			
 			

@@ -55,8 +55,8 @@ namespace bridenex.olcus.core.plugins.ActiviScope
                 am += data[i];
             }
 
-            // This is integer division, so the fraction is lost: 1+2 over 2 gives 1, not 1.5.
-            return am / num;
+            // The sum is divided as a double, so the fraction is kept: 1+2 over 2 gives 1.5.
+            return (double)am / num;
 
 
         }

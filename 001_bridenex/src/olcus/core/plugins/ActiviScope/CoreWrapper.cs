@@ -274,7 +274,8 @@ namespace System.ComponentModel {
 				if((destinationType == typeof(string[]))) {
 					List<string> str = new List<string>();
 					bridenex.olcus.core.variables.OArray ostr = (value as bridenex.olcus.core.variables.OArray);
-					return ((value as bridenex.olcus.core.variables.OString)).get();
+					foreach (bridenex.olcus.core.variables.OVariable v in ostr.get().Values) str.Add(v.getValueAsString());
+					return str.ToArray();
 				}
 			}
 			return base.ConvertTo(context, culture, value, destinationType);
