@@ -54,7 +54,9 @@ namespace bridenex.olcus.serialtools {
 		public override int readByteAsyncInternal() {
 			// display fifo content hook. needed to display background thread fifo content , that doesn't use the blocking read functions
 			int ret = base.readByteAsyncInternal();
-			display.displayFifo();
+			// After hide() there is no display left to refresh; the byte is still returned.
+			if( display != null )
+				display.displayFifo();
 			return ret;
 		}
 

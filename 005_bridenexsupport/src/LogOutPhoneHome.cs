@@ -51,8 +51,11 @@ namespace bridenex.support
 				}catch(Exception e) {
 					throw e;
 				}finally {
-					sw.Flush();
-					sw.Close();
+					// null when the file could not be opened; the original error then goes on
+					if (sw != null) {
+						sw.Flush();
+						sw.Close();
+					}
 				}
 			}
 		}
@@ -86,6 +89,7 @@ namespace bridenex.support
 				HttpWebResponse res = (HttpWebResponse)wrq.GetResponse();
 				StreamReader srp = new StreamReader(res.GetResponseStream(), Encoding.UTF8);
 				String resp = srp.ReadLine();
+				res.Close();
 
 				//check status of the return value
 				if (resp.ToLower().StartsWith("aok"))

@@ -44,8 +44,10 @@ namespace bridenex.support
 				buffer.Clear();
 				
 				tb.AppendText(sb.ToString());
-				tb.SelectionStart = tb.Text.Length;
-				tb.ScrollToCaret();
+				if (autoscroll) {
+					tb.SelectionStart = tb.Text.Length;
+					tb.ScrollToCaret();
+				}
 				tb.ResumeLayout();
 			}
 			Monitor.Exit(buffer);

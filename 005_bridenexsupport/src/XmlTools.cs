@@ -8,7 +8,7 @@ namespace bridenex.support
 		
 		
 		public static TreeNode xmlToTreeNode(XmlNode node) {
-			TreeNode t = new TreeNode(node.Value);
+			TreeNode t = new TreeNode(node.Name+":"+node.Value);
 			addXmlToTreeNode(node,t);
 			return t;
 		}

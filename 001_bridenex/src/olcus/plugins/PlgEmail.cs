@@ -130,9 +130,9 @@ namespace bridenex.olcus.plugins
 		{
 			checkSMTP();
 
-			MailMessage mailMessage = new MailMessage(
-				from.get(), to.get(), subject.get(), body.get() );
-			smtp.Send( mailMessage );
+			using ( MailMessage mailMessage = new MailMessage(
+				from.get(), to.get(), subject.get(), body.get() ) )
+				smtp.Send( mailMessage );
 
 			return OVoid.getVoid();
 		}

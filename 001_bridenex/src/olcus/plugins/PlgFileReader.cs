@@ -38,6 +38,9 @@ namespace bridenex.olcus.plugins
             // A missing file gives a script-level message before StreamReader is created.
             if (!File.Exists(fname.@get()))
                 throw new Exception("The file '" + fname.@get() + "' does not exist.");
+            // A file still open from an earlier open is closed first.
+            if (sr != null)
+                sr.Close();
             sr = new StreamReader(fname.@get());
             return core.variables.OVoid.getVoid();
         }
@@ -68,9 +71,9 @@ namespace bridenex.olcus.plugins
         /// closes the file. a new file needs to be opened to continue.
         /// </summary>
         public core.variables.OVoid close() {
-            // sr is not reset to null, so after close checkStream still passes and reads fail on
-            // the closed reader.
+            // Cleared so later reads fail through checkStream instead of on a closed reader.
             sr.Close();
+            sr = null;
             return core.variables.OVoid.getVoid();
         }
     }

@@ -54,8 +54,9 @@ namespace bridenex.olcus.plugins
             // the file.
             if (File.Exists(fname.@get()) && ! overwrite.@get())
                 throw new Exception("File '" + fname.@get() + "' already exists. Set overwrite to true to overwrite files.");
-            // A stream still open from an earlier create or append is replaced without being
-            // closed here.
+            // A stream still open from an earlier create or append is closed first.
+            if (sw != null)
+                sw.Close();
             sw = new StreamWriter(fname.@get());
             setStreamMode();
             return core.variables.OVoid.getVoid();
@@ -75,7 +76,10 @@ namespace bridenex.olcus.plugins
         /// </summary>
         /// <param name="fname">filename</param>
         public core.variables.OVoid appendFile(core.variables.OString fname) {
-            // The second argument makes the writer append; a missing file is created.
+            // The second argument makes the writer append; a missing file is created. A stream
+            // still open from an earlier create or append is closed first.
+            if (sw != null)
+                sw.Close();
             sw = new StreamWriter(fname.@get(),true);
             setStreamMode();
             return core.variables.OVoid.getVoid();

@@ -241,12 +241,18 @@ namespace bridenex.olcus.plugins
             // UseShellExecute must be false for CreateNoWindow and output redirection to take
             // effect.
             startInfo.UseShellExecute = false;
-            Process process = Process.Start(startInfo);
-            // The call waits at most 10 seconds. A nonzero exit code is reported as failure.
-            if (!process.WaitForExit(10000))
-                throw new Exception("Timeout waiting for net send command to finish.");
-            if (process.ExitCode != 0)
-                throw new Exception("NET SEND Command failed with exit code " + process.ExitCode);
+            using (Process process = Process.Start(startInfo))
+            {
+                // The call waits at most 10 seconds, then ends the command. A nonzero exit code is
+                // reported as failure.
+                if (!process.WaitForExit(10000))
+                {
+                    process.Kill();
+                    throw new Exception("Timeout waiting for net send command to finish.");
+                }
+                if (process.ExitCode != 0)
+                    throw new Exception("NET SEND Command failed with exit code " + process.ExitCode);
+            }
             return OVoid.getVoid();
         }
 

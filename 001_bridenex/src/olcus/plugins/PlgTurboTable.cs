@@ -383,10 +383,9 @@ namespace bridenex.olcus.plugins
                 File.Move(filename, oldFile);
             }
 
-            // If saveToStream throws, Close is never reached and the writer stays open.
-            StreamWriter sw = new StreamWriter(filename);
-            saveToStream(sw);
-            sw.Close();
+            // The writer is closed even when saveToStream throws.
+            using (StreamWriter sw = new StreamWriter(filename))
+                saveToStream(sw);
         }
 
         public OVoid activateAutosave(OString filename, OInteger interval)

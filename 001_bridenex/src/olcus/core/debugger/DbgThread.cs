@@ -375,7 +375,7 @@ namespace bridenex.olcus.core.debugger
             this.tabPnlCode.SelectedIndex = 0;
             this.tabPnlCode.Size = new System.Drawing.Size(661, 432);
             this.tabPnlCode.TabIndex = 0;
-            this.tabPnlCode.TabIndexChanged += new System.EventHandler(this.tabPnlCode_TabIndexChanged);
+            this.tabPnlCode.SelectedIndexChanged += new System.EventHandler(this.tabPnlCode_TabIndexChanged);
             // 
             // tabSource
             // 

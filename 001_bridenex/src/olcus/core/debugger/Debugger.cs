@@ -139,7 +139,11 @@ namespace bridenex.olcus.core.debugger
             {
                 DbgThread td = (DbgThread)tab.Tag;
                 if (!td.getExec().isRunning())
+                {
                     tabExecs.TabPages.Remove(tab);
+                    // the page and its debug thread control are released with it
+                    tab.Dispose();
+                }
             }
 
             /* find newly added execs */

@@ -43,9 +43,9 @@ namespace bridenex.olcus.core.parser
             if (sepPos == -1)
                 throw new Exception("Uninterpretable global line " + line + " syntax is: name : variabletype [ = value ]");
 
-            // The first '=' anywhere in the line is taken as the value separator, even when it
-            // comes before the ':'.
-            int valueSepPos = line.IndexOf("=");
+            // The first '=' after the ':' is taken as the value separator; one before it stays in
+            // the name, which the name check then refuses.
+            int valueSepPos = line.IndexOf("=", sepPos);
             if (valueSepPos == -1)
                 valueSepPos = line.Length;
 

@@ -389,10 +389,14 @@ namespace bridenex.olcus.core.parser
             
             curName = Path.GetFileName(param);
             // Included lines go to whichever section is current, and a section keyword inside the
-            // include stays current after it returns.
-            parseStream(inp);
-            curLineNo = oldLine;
-            curName = oldName;
+            // include stays current after it returns. A failed include closes its file as well.
+            try {
+                parseStream(inp);
+            } finally {
+                inp.Close();
+                curLineNo = oldLine;
+                curName = oldName;
+            }
             return Plan.getVoid();
 
         }

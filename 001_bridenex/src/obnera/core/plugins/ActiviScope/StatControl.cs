@@ -166,7 +166,7 @@ namespace bridenex.olcus.core.plugins.ActiviScope {
 		public void signal(uint ts , bool state) {
 			count++;
 			// last_ts == 0 means "no signal yet", so a real timestamp of 0 is treated as a fresh
-			// start. The first signal only records the start time.
+			// start. The first signal only records the start time and the state.
 			if(last_ts==0) {
 				first_ts=ts;
 			}
@@ -179,12 +179,12 @@ namespace bridenex.olcus.core.plugins.ActiviScope {
 				if(state) avg01.add(diff);
 				else avg10.add(diff);
 
-				this.state = state;
 				// Changes per 1000 timestamp units since the first signal, e.g. count 5 over 2000
 				// units gives 2.5. It is not updated when no time passed since the previous
 				// signal.
 				if(ts!=last_ts) this.avg_changes = (double)count /  ((double)(ts-first_ts)) * 1000.0;
 			}
+			this.state = state;
 			last_ts = ts;
 		}
 		///<summary>reset all internal values</summary>

@@ -142,8 +142,10 @@ namespace bridenex.olcus.core.plugins.ActiviScope
             {
                 ctrl.reset();
             }
-            // Resetting first_ts lets the next incoming timestamp restart the elapsed-time origin.
+            // Resetting first_ts lets the next incoming timestamp restart the elapsed-time origin;
+            // until it comes, no time has passed.
             first_ts = 0;
+            cur_ts = 0;
         }
 
         protected override void Dispose(bool disposing)
