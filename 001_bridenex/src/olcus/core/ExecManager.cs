@@ -72,13 +72,15 @@ namespace bridenex.olcus.core
         /// <returns></returns>
         public Executor createExecutor(String name) {
             // Every executor takes the manager's current mode, so one created after a mode change
-            // does not fall back to normal.
+            // does not fall back to normal. The mode is taken under the list's lock, so a change
+            // made meanwhile reaches it through the list.
             Executor ex = new Executor(prog, name);
             ex.setExecManager(this);
-            ex.changeExecutionMode(executorMode);
             // The executor list is shared with executor threads, so every access to it is locked.
-            lock(executors) 
+            lock(executors) {
+                ex.changeExecutionMode(executorMode);
                 executors.Add(ex);
+            }
             return ex;
         }
 

@@ -28,8 +28,8 @@ namespace bridenex.olcus.core.DocumentationTools
             sb.FontStyle(FontStyle.Bold).
                 AppendLine(prop.Name + ":" + OVariable.getVariableName(prop.PropertyType));
             
-            // A property with no XML data fails here, unlike getHelpForType which falls back to a
-            // default text.
+            // A property with no XML data gets the "No help data available!" node from
+            // getPropertyData.
             XmlNodeList childNodes = xmlFunctionNode.ChildNodes;
             xmlNodesToString(sb, childNodes);
             return sb.ToString();
