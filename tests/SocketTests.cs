@@ -188,23 +188,16 @@ namespace Olcus.Tests
 			serve(l, (r, w) => { });
 			try
 			{
-				log = BehindLicence.run(
+				string closed =
 					"declare\n" +
 					"c : PlgSocketClient\n" +
 					"body\n" +
 					"c.open(\"127.0.0.1\", " + port + ")\n" +
-					"c.close()\n" +
-					"c.readByteAsync()\n");
+					"c.close()\n";
+				log = BehindLicence.run(closed + "c.readByteAsync()\n");
 				Assert.Contains("MainExec:6 :", log);
 				// a write after close is refused, also when it is not flushed at once
-				log = BehindLicence.run(
-					"declare\n" +
-					"c : PlgSocketClient\n" +
-					"body\n" +
-					"c.open(\"127.0.0.1\", " + port + ")\n" +
-					"c.close()\n" +
-					"c.setAutoFlush(false)\n" +
-					"c.write(\"lost\")\n");
+				log = BehindLicence.run(closed + "c.setAutoFlush(false)\nc.write(\"lost\")\n");
 				Assert.Contains("MainExec:7 :", log);
 			}
 			finally

@@ -63,10 +63,6 @@ namespace bridenex.olcus.core.parser
 			{
 				ret = doNew( line );			
 			}
-			else 
-			{
-				ret = checkForSubLocalVariable( line );
-			}
 
 			return ret;      
         }
