@@ -14,7 +14,7 @@ namespace bridenex.olcus.decoupler
         public MethodInfo method = null;
         public object[] parms = null;
         public object retr = null;
-        public Exception execp = null;
+        public Exception exception = null;
 
         /// <summary>
         /// Actual execute meant to be called later
@@ -30,11 +30,11 @@ namespace bridenex.olcus.decoupler
                 // Catching here keeps the exception from escaping on the UI thread; it is stored
                 // for checkException to rethrow on the calling thread, unwrapped from the
                 // reflection call so that the caller sees the real message.
-                execp = e.InnerException;
+                exception = e.InnerException;
             }
             catch (Exception e)
             {
-                execp = e;
+                exception = e;
             }
         }
 
@@ -46,7 +46,7 @@ namespace bridenex.olcus.decoupler
             // Clears results left by an earlier use, so a reused instance does not report a stale
             // value or exception.
             retr = null;
-            execp = null;
+            exception = null;
         }
 
         /// <summary>
@@ -70,8 +70,8 @@ namespace bridenex.olcus.decoupler
         /// </summary>
         public void checkException()
         {
-            if (null != execp)
-                throw execp;
+            if (null != exception)
+                throw exception;
         }
     }
 }
