@@ -7,10 +7,10 @@ using SerialDriver = System.IO.Ports.SerialPort;
 namespace bridenex.olcus.serialtools {
 	public class SerialPort : SerialPortCommon {
 		public SerialPort() {
-			serialPort1 = new SerialDriver();
+			driver = new SerialDriver();
 		}
 
-		private SerialDriver serialPort1;
+		private SerialDriver driver;
 		/// <summary>
 		/// This field is separate from the base autoFlush; setAutoFlush here hides the base method,
 		/// and only this flag triggers a flush inside write.
@@ -25,52 +25,52 @@ namespace bridenex.olcus.serialtools {
 		private int mMustQuit = 0;
 
 		public void setAutoFlush(bool flush) { autoflush = flush; }
-		public override void setBaud( int baud ) { serialPort1.BaudRate = baud; }
+		public override void setBaud( int baud ) { driver.BaudRate = baud; }
 		protected override void internalSetPort( string port ) {
-			serialPort1.PortName = port;
+			driver.PortName = port;
 			// Writes give up after 500 ms instead of blocking indefinitely on a stalled line.
-			serialPort1.WriteTimeout = 500;
+			driver.WriteTimeout = 500;
 		}
 		public override void setStopBits( float sb ) {
 			if( sb ==0 )
-				serialPort1.StopBits = StopBits.None;
+				driver.StopBits = StopBits.None;
 			else if( sb == 1 )
-				serialPort1.StopBits = StopBits.One;
+				driver.StopBits = StopBits.One;
 			else if( sb == 1.5 )
-				serialPort1.StopBits = StopBits.OnePointFive;
+				driver.StopBits = StopBits.OnePointFive;
 			else if( sb == 2 )
-				serialPort1.StopBits = StopBits.Two;
+				driver.StopBits = StopBits.Two;
 			else
 				throw new Exception("Invalid number of stopbits " + sb + " (Possible Values: 0, 1, 1.5, 2)");
 		}
 		public override void setDataBits( int db ) { 
-			serialPort1.DataBits = db;
+			driver.DataBits = db;
 		}
 		public override void setParity( string par ) { 
 			string tmp = par.ToLower();
 			if( "even".Equals(tmp) )
-				serialPort1.Parity = Parity.Even;
+				driver.Parity = Parity.Even;
 			else if( "mark".Equals(tmp) )
-				serialPort1.Parity = Parity.Mark;
+				driver.Parity = Parity.Mark;
 			else if( "none".Equals(tmp) )
-				serialPort1.Parity = Parity.None;
+				driver.Parity = Parity.None;
 			else if( "odd".Equals(tmp) )
-				serialPort1.Parity = Parity.Odd;
+				driver.Parity = Parity.Odd;
 			else if( "space".Equals(tmp) )
-				serialPort1.Parity = Parity.Space;
+				driver.Parity = Parity.Space;
 			else
 				throw new Exception("Invalid parity setting '"+par+"'. (Possible values are even, mark, none, odd, space)");
 		}
 		public override void setHandshake( string hs ) { 
 			string tmp = hs.ToLower();
 			if( "none".Equals(tmp) )
-				serialPort1.Handshake = Handshake.None;
+				driver.Handshake = Handshake.None;
 			else if( "rts".Equals(tmp) )
-				serialPort1.Handshake = Handshake.RequestToSend;
+				driver.Handshake = Handshake.RequestToSend;
 			else if( "xonxoff".Equals(tmp) )
-				serialPort1.Handshake = Handshake.XOnXOff;
+				driver.Handshake = Handshake.XOnXOff;
 			else if( "both".Equals(tmp) )
-				serialPort1.Handshake = Handshake.RequestToSendXOnXOff;
+				driver.Handshake = Handshake.RequestToSendXOnXOff;
 			else
 				throw new Exception("Invalid handshake setting '"+hs+"'. (Possible values are none, rts, both, xonxoff)" );
 		}
@@ -78,7 +78,7 @@ namespace bridenex.olcus.serialtools {
 		#region open/close
 
 		protected override void checkPort() {
-			if( serialPort1 == null )
+			if( driver == null )
 				throw new Exception("Serial Port not initialized.");
 		}
 
@@ -94,7 +94,7 @@ namespace bridenex.olcus.serialtools {
 		}
 
 		public override bool isOpen() {
-			return serialPort1.IsOpen;
+			return driver.IsOpen;
 		}
 
 		/// <summary>
@@ -103,17 +103,17 @@ namespace bridenex.olcus.serialtools {
 		/// </summary>
 		public override void writeLine( string str ) {
 			flush();
-			serialPort1.NewLine = newLine;
-			serialPort1.WriteLine( str );
+			driver.NewLine = newLine;
+			driver.WriteLine( str );
 		}
 
 		public override void open() {
 			try {
-				serialPort1.Open();
+				driver.Open();
 				startThread();
 			}
 			catch( Exception ex ) {
-				throw new Exception("Error opening comport "+serialPort1.PortName, ex);
+				throw new Exception("Error opening comport "+driver.PortName, ex);
 			}
 		}
 
@@ -129,15 +129,15 @@ namespace bridenex.olcus.serialtools {
 		}
 
 		private void doTheActualClose() {
-			if( serialPort1 != null )
-				serialPort1.Close();
+			if( driver != null )
+				driver.Close();
 		}
 
 		public override void flush() {
 			if( sendBufferLen == 0 )
 				return;
-			serialPort1.Write( sendBuffer, 0, sendBufferLen );
-			serialPort1.BaseStream.Flush();
+			driver.Write( sendBuffer, 0, sendBufferLen );
+			driver.BaseStream.Flush();
 			sendBufferLen = 0;
 		}
 		#endregion open/close
@@ -147,7 +147,7 @@ namespace bridenex.olcus.serialtools {
 			if( rxThread != null )
 				throw new Exception("Thread already running.");
 			rxThread = new Thread(new ThreadStart(receiveThreadFunction));
-			rxThread.Name="SocketReceivePoller";
+			rxThread.Name="SerialReceivePoller";
 			rxThread.Start();
 		}
 
@@ -169,10 +169,10 @@ namespace bridenex.olcus.serialtools {
 			try {
 				while( mMustQuit == 0 
 					&& programIsRunning() ) {
-					int len = serialPort1.BytesToRead;
+					int len = driver.BytesToRead;
 					if( len != 0 ) {
 						byte [] data = new byte[len];
-						serialPort1.Read( data, 0, len );
+						driver.Read( data, 0, len );
 						handleReceivedData(data);
 					}
 					else {

@@ -9,32 +9,32 @@ namespace bridenex.olcus.serialtools {
 		public SocketClient() {
 		}
 
-		private TcpClient tcpClient1 = null;
+		private TcpClient tcpClient = null;
 
 		public override void open( string addr, int port ) {
 			try {
-				tcpClient1 = new TcpClient( addr, port );
+				tcpClient = new TcpClient( addr, port );
 			}
 			catch {
 				// The connect error is replaced, so the original cause is not passed on.
 				throw new Exception("Failed to connect to server at "+addr+":"+port);
 			}
-			networkStream = tcpClient1.GetStream();
+			networkStream = tcpClient.GetStream();
 			streamWriter = new System.IO.StreamWriter(networkStream);
 			setNewLine("\n");
 			startThread();
 		}
 
 		public override void close() {
-			if( tcpClient1!= null) {
+			if( tcpClient!= null) {
 				base.close();
-				tcpClient1.Close();
-				tcpClient1 = null;
+				tcpClient.Close();
+				tcpClient = null;
 			}
 		}
 
 		public override void flush() {
-			tcpClient1.GetStream().Flush();
+			tcpClient.GetStream().Flush();
 		}
 	}
 }

@@ -3,10 +3,9 @@ using System;
 namespace bridenex.olcus.serialtools {
 	public abstract class SerialPortCommon : SerialRoot {
 		public virtual void setPort( string port ) {
-			string x = port;
 			// A trailing colon is stripped, so "COM1:" becomes "COM1".
-			if (x.EndsWith(":")) x = x.Substring(0,x.Length-1);
-			internalSetPort(x);
+			if (port.EndsWith(":")) port = port.Substring(0,port.Length-1);
+			internalSetPort(port);
 		}
 		public abstract void setBaud(int baud);
 		protected abstract void internalSetPort( string port );

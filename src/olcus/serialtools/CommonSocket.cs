@@ -18,7 +18,6 @@ namespace bridenex.olcus.serialtools {
 		private string addr = "";
 		private int port = 0;
 		private Thread rxThread = null;
-		private Encoding defaultEncoder = null;
 		private int mMustQuit = 0;
 
 		#region openclose

@@ -85,7 +85,7 @@ namespace bridenex.olcus.serialtools {
 			return true;
 		}
 
-		protected virtual bool isDataToBeHandeled() {
+		protected virtual bool isDataToBeHandled() {
 			if( deleRecvData.Count > 0 )
 				return true;
 			if( deleRecvRaw.Count > 0 )
@@ -100,7 +100,7 @@ namespace bridenex.olcus.serialtools {
 				return;
 			// The FIFO is filled only when no receive delegate is registered; otherwise the bytes
 			// go to the delegates alone and the read methods throw.
-			if( !isDataToBeHandeled() ) {
+			if( !isDataToBeHandled() ) {
 				// put data on fifo so we can read it back with the read*Sync methods
 				Monitor.Enter(fifo);
 				try {
@@ -190,26 +190,26 @@ namespace bridenex.olcus.serialtools {
 				flush();
 		}
 
-		public virtual void writeByte(int byi) {
+		public virtual void writeByte(int value) {
 					checkPort();
-			if(byi<0 || byi>255)
-				throw new Exception( "Value ('"+byi+"') out of Range. A byte can only be 0-255." );
+			if(value<0 || value>255)
+				throw new Exception( "Value ('"+value+"') out of Range. A byte can only be 0-255." );
 
 			byte[] data = new byte[1];
-			data[0] = (byte)(byi);
+			data[0] = (byte)(value);
 			write(data);
 			if( autoFlush )
 				flush();
 		}
 
-		public void writeWord(int byi) {
+		public void writeWord(int value) {
 					checkPort();
 			// Words go out little endian: 0x1234 is sent as 0x34 then 0x12.
-			if(byi<0 || byi>65535) 
-				throw new Exception("Value ('"+byi+"') out of Range. A word can only be 0-65535.");
+			if(value<0 || value>65535) 
+				throw new Exception("Value ('"+value+"') out of Range. A word can only be 0-65535.");
 			byte[] data = new byte[2];
-			data[0] = (byte) byi;
-			data[1] = (byte)(byi>>8);
+			data[0] = (byte) value;
+			data[1] = (byte)(value>>8);
 			write(data);
 			if( autoFlush )
 				flush();
@@ -218,13 +218,13 @@ namespace bridenex.olcus.serialtools {
 		/// <summary>
 		/// Only the low 32 bits are sent, low byte first; higher bits are dropped without a check.
 		/// </summary>
-		public void writeLong(long byi) {
+		public void writeLong(long value) {
 			checkPort();
 			byte[] data = new byte[4];
-			data[0] = (byte) byi;
-			data[1] = (byte)(byi>>8);
-			data[2] = (byte)(byi>>16);
-			data[3] = (byte)(byi>>24);
+			data[0] = (byte) value;
+			data[1] = (byte)(value>>8);
+			data[2] = (byte)(value>>16);
+			data[3] = (byte)(value>>24);
 			write(data);
 			if( autoFlush )
 				flush();
@@ -297,7 +297,7 @@ namespace bridenex.olcus.serialtools {
 		/// the FIFO is then never filled.
 		/// </summary>
 		protected void checkReadState() {
-			if( isDataToBeHandeled() )
+			if( isDataToBeHandled() )
 				throw new Exception( "Sorry, asyncronous and event driven data handling cannot be used at the same time for the same serial component" );
 		}
 
