@@ -29,7 +29,7 @@ namespace bridenex.olcus.core.DocumentationTools
             // others) rendered below.
             System.Xml.XmlNode xn = this.getMethodData(meth);
             // The bold heading is the method name followed by its parameter types in parentheses.
-            bridenex.support.ODTTools.addODFParagraphBoltPrefix(document, meth.Name, "(" + bridenex.olcus.core.parser.BodyParserFunctions.methodTypesToString(meth) + ")");
+            bridenex.support.ODTTools.addODFParagraphBoldPrefix(document, meth.Name, "(" + bridenex.olcus.core.parser.BodyParserFunctions.methodTypesToString(meth) + ")");
             System.Xml.XmlNodeList nodes = xn.ChildNodes;
             addXmlDataToDocument(document, nodes);
             // The empty paragraph separates this entry from the next.
@@ -45,7 +45,7 @@ namespace bridenex.olcus.core.DocumentationTools
         {
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             System.Xml.XmlNode xn = this.getPropertyData(prop);
-            bridenex.support.ODTTools.addODFParagraphBoltPrefix(document, prop.Name, bridenex.olcus.core.variables.OVariable.getVariableName(prop.PropertyType));
+            bridenex.support.ODTTools.addODFParagraphBoldPrefix(document, prop.Name, bridenex.olcus.core.variables.OVariable.getVariableName(prop.PropertyType));
             System.Xml.XmlNodeList nodes = xn.ChildNodes;
             addXmlDataToDocument(document, nodes);
             bridenex.support.ODTTools.addODFParagraph(document, "");
@@ -90,7 +90,7 @@ namespace bridenex.olcus.core.DocumentationTools
         {
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             System.Xml.XmlNode xn = this.getEventData(evt);
-            bridenex.support.ODTTools.addODFParagraphBoltPrefix(document, evt.getName(), "Event");
+            bridenex.support.ODTTools.addODFParagraphBoldPrefix(document, evt.getName(), "Event");
             System.Xml.XmlNodeList nodes = xn.ChildNodes;
             addXmlDataToDocument(document, nodes);
             bridenex.support.ODTTools.addODFParagraph(document, "");

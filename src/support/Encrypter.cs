@@ -82,9 +82,7 @@ namespace bridenex.support
                offset = 0;
          }
          // anders darf ich den Ausgabecharset hier nicht einstellen
-         string expected = Convert.ToBase64String( encdata, 0, encdata.Length );
-
-         return expected;
+         return Convert.ToBase64String( encdata, 0, encdata.Length );
       } // encrypt
 
       /** decrypt an encrypted String, target is String encoded with encryt */

@@ -32,16 +32,16 @@ namespace bridenex.support
          p.TextContent.Add( new SimpleText( document, text ) );
          document.Content.Add( p );
       } // addODFParagraph
-      public static void addODFParagraphBolt( TextDocument document, string text )
+      public static void addODFParagraphBold( TextDocument document, string text )
       {
          Paragraph p = ParagraphBuilder.CreateStandardTextParagraph( document );
          FormatedText ft = new FormatedText( document, "T" + unique++, text );
       ft.TextStyle.TextProperties.Bold = "bold";
       p.TextContent.Add( ft );
       document.Content.Add( p );
-   } // addODFParagraphBolt
+   } // addODFParagraphBold
 
-   public static void addODFParagraphBoltPrefix( TextDocument document, string prefix, string text )
+   public static void addODFParagraphBoldPrefix( TextDocument document, string prefix, string text )
    {
    Paragraph p = ParagraphBuilder.CreateStandardTextParagraph( document );
       FormatedText ft = new FormatedText( document, "T" + unique++, prefix );
@@ -49,7 +49,7 @@ namespace bridenex.support
       p.TextContent.Add( ft );
       p.TextContent.Add( new SimpleText( document, text ) );
       document.Content.Add( p );
-   } // addODFParagraphBoltPrefix
+   } // addODFParagraphBoldPrefix
 
    public static void addODFParagraphItalicPrefix( TextDocument document, string prefix, string text )
    {
