@@ -130,7 +130,7 @@ namespace bridenex.olcus.core
 				hLog.setClient(System.Environment.GetEnvironmentVariable("COMPUTERNAME"));
 				log.addOutput(hLog);
 
-				log.log(1, getVersion()+" initialization on "+System.Environment.GetEnvironmentVariable("COMPUTERNAME"));
+				log.log(Logger.CRITICAL, getVersion()+" initialization on "+System.Environment.GetEnvironmentVariable("COMPUTERNAME"));
 
 				log.makeGlobal();
 
@@ -167,7 +167,7 @@ namespace bridenex.olcus.core
 				throw exc;
 			}
 
-			log.log(4, getVersion()+" started successfully.");
+			log.log(Logger.INFO, getVersion()+" started successfully.");
 		}
 
 		/// <summary>
@@ -185,9 +185,9 @@ namespace bridenex.olcus.core
 					throw new Exception("Parse a program first, please.");
 
 				if (!withdebug)
-					log.log(4, "Starting program "+prog.getName());
+					log.log(Logger.INFO, "Starting program "+prog.getName());
 				else
-					log.log(4, "Debugging program "+prog.getName());
+					log.log(Logger.INFO, "Debugging program "+prog.getName());
 
 				if (parentForm!=null)
 					parentForm.Text="running "+prog.getName();
@@ -199,15 +199,15 @@ namespace bridenex.olcus.core
 			}
 			catch(Exception exc)
 			{
-				log.log(4, "Exception:"+exc.Message);
-				log.log(4, "Stack:"+exc.StackTrace);
+				log.log(Logger.INFO, "Exception:"+exc.Message);
+				log.log(Logger.INFO, "Stack:"+exc.StackTrace);
 			}
 		}
 
 		private void completeProgram() 
 		{
 			execman=null;
-			log.log(4, "Program terminated normally. "+prog.getName());
+			log.log(Logger.INFO, "Program terminated normally. "+prog.getName());
 			if (parentForm!=null)
 				parentForm.Text=getApplicationName()+" "+getVersion();
 		}
@@ -293,13 +293,13 @@ namespace bridenex.olcus.core
 			Parser pars=parseInit();
 			try
 			{
-				log.log(4, "Parsing ...");
+				log.log(Logger.INFO, "Parsing ...");
 				prog=pars.parseFile(fname);
-				log.log(4, "...done:"+prog.getName());
+				log.log(Logger.INFO, "...done:"+prog.getName());
 			}
 			catch(Exception exc)
 			{
-				log.log(4, "Exception:"+exc.Message);
+				log.log(Logger.INFO, "Exception:"+exc.Message);
 			}
 		}
 
@@ -307,11 +307,11 @@ namespace bridenex.olcus.core
 		{
 			Parser pars=parseInit();
 			pars.prog.setName("mainsource");
-			log.log(4, "Parsing ...");
+			log.log(Logger.INFO, "Parsing ...");
 			pars.parseStream(sr);
 			prog=pars.prog;
 			pars.finalizeProg();
-			log.log(4, "...done:"+prog.getName());
+			log.log(Logger.INFO, "...done:"+prog.getName());
 		}
 
 		public void debug()
@@ -365,7 +365,7 @@ namespace bridenex.olcus.core
 			{
 				destroyProgram();
 				if (log!=null)
-					log.log(4, "Olcus.Net terminated normally.");
+					log.log(Logger.INFO, "Olcus.Net terminated normally.");
 
 				if (log!=null)
 					log.close();

@@ -104,7 +104,7 @@ namespace bridenex.olcus.core
             {
                 if (getExecManager().log != null)
                 {
-                    getExecManager().log.log(3, warning);
+                    getExecManager().log.log(Logger.WARNING, warning);
                 }
             }
         }
@@ -118,7 +118,7 @@ namespace bridenex.olcus.core
             {
                 if (getExecManager().log != null)
                 {
-                    getExecManager().log.log(4, message);
+                    getExecManager().log.log(Logger.INFO, message);
                 }
             }
         }
@@ -360,7 +360,7 @@ namespace bridenex.olcus.core
                 }
                 catch (Exception ex)
                 {
-                    bridenex.support.Logger.get().log(2, "Error in plugin prestop " + plg.GetType().Name + ":" + ex.Message);
+                    bridenex.support.Logger.get().log(bridenex.support.Logger.ERROR, "Error in plugin prestop " + plg.GetType().Name + ":" + ex.Message);
                 }
             }
             foreach (Plugin plg in getObjects())
@@ -371,7 +371,7 @@ namespace bridenex.olcus.core
                 }
                 catch (Exception ex)
                 {
-                    bridenex.support.Logger.get().log(2, "Error in plugin stop " + plg.GetType().Name + ":" + ex.Message);
+                    bridenex.support.Logger.get().log(bridenex.support.Logger.ERROR, "Error in plugin stop " + plg.GetType().Name + ":" + ex.Message);
                 }
             }
         }
@@ -390,7 +390,7 @@ namespace bridenex.olcus.core
                 {
                     // This message names the plugin by its alias, while the stop messages use the
                     // type name.
-                    bridenex.support.Logger.get().log(2, "Error in plugin destroy " + plg.getAlias() + ":" + ex.Message);
+                    bridenex.support.Logger.get().log(bridenex.support.Logger.ERROR, "Error in plugin destroy " + plg.getAlias() + ":" + ex.Message);
                 }
             }
         }

@@ -29,7 +29,7 @@ namespace bridenex.olcus.plugins
         {
             // Output goes through the exec manager's log at level 4, not Console.Out, while input
             // reads from Console.In, so the two do not share a stream.
-            program.getExecManager().log.log(4, str.get());
+            program.getExecManager().log.log(bridenex.support.Logger.INFO, str.get());
             return OVoid.getVoid();
         }
 

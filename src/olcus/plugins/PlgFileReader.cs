@@ -14,7 +14,7 @@ namespace bridenex.olcus.plugins
         }
 
         public override string getVersion() {
-            return core.Maintenance.@get().getVersion();
+            return core.Maintenance.get().getVersion();
         }
 
         /// <summary>
@@ -36,12 +36,12 @@ namespace bridenex.olcus.plugins
 
         public core.variables.OVoid open(core.variables.OString fname) {
             // A missing file gives a script-level message before StreamReader is created.
-            if (!File.Exists(fname.@get()))
-                throw new Exception("The file '" + fname.@get() + "' does not exist.");
+            if (!File.Exists(fname.get()))
+                throw new Exception("The file '" + fname.get() + "' does not exist.");
             // A file still open from an earlier open is closed first.
             if (sr != null)
                 sr.Close();
-            sr = new StreamReader(fname.@get());
+            sr = new StreamReader(fname.get());
             return core.variables.OVoid.getVoid();
         }
 

@@ -19,7 +19,7 @@ namespace bridenex.olcus.plugins
         }
 
         public override string getVersion() {
-            return core.Maintenance.@get().getVersion();
+            return core.Maintenance.get().getVersion();
         }
 
         /// <summary>
@@ -52,12 +52,12 @@ namespace bridenex.olcus.plugins
         public core.variables.OVoid createFile(core.variables.OString fname, core.variables.OBoolean overwrite) {
             // Without overwrite an existing file causes an error; with it, StreamWriter truncates
             // the file.
-            if (File.Exists(fname.@get()) && ! overwrite.@get())
-                throw new Exception("File '" + fname.@get() + "' already exists. Set overwrite to true to overwrite files.");
+            if (File.Exists(fname.get()) && ! overwrite.get())
+                throw new Exception("File '" + fname.get() + "' already exists. Set overwrite to true to overwrite files.");
             // A stream still open from an earlier create or append is closed first.
             if (sw != null)
                 sw.Close();
-            sw = new StreamWriter(fname.@get());
+            sw = new StreamWriter(fname.get());
             setStreamMode();
             return core.variables.OVoid.getVoid();
         }
@@ -80,7 +80,7 @@ namespace bridenex.olcus.plugins
             // still open from an earlier create or append is closed first.
             if (sw != null)
                 sw.Close();
-            sw = new StreamWriter(fname.@get(),true);
+            sw = new StreamWriter(fname.get(),true);
             setStreamMode();
             return core.variables.OVoid.getVoid();
         }
@@ -112,7 +112,7 @@ namespace bridenex.olcus.plugins
         /// <param name="data">data</param>
         public core.variables.OString write(core.variables.OString data) {
             checkStream();
-            sw.Write(data.@get());
+            sw.Write(data.get());
             // Flushing after each write keeps the file current if the script stops, at the cost of
             // speed.
             sw.Flush();
@@ -127,7 +127,7 @@ namespace bridenex.olcus.plugins
         /// <param name="data">data</param>
         public core.variables.OString writeLine(core.variables.OString data) {
             checkStream();
-            sw.WriteLine(data.@get());
+            sw.WriteLine(data.get());
             sw.Flush();
             return data;
         }

@@ -28,56 +28,56 @@ namespace bridenex.olcus.plugins
             // called before create().
             myLog = new support.Logger(); // create a default logger to log to
         }
-        public void initializer(global::bridenex.olcus.core.variables.OString path)
+        public void initializer(OString path)
         {
             this.open(path);
         }
-        public global::bridenex.olcus.core.variables.OVoid open(global::bridenex.olcus.core.variables.OString path)
+        public OVoid open(OString path)
         {
             // Each open call adds another file output; earlier outputs stay attached, so a message
             // is written to every file opened so far.
             myLog.addOutput(new support.LogOutToFile(path.get()));
-            return global::bridenex.olcus.core.variables.OVoid.getVoid();
+            return OVoid.getVoid();
         }
-        public global::bridenex.olcus.core.variables.OVoid setLevel(global::bridenex.olcus.core.variables.OInteger level)
+        public OVoid setLevel(OInteger level)
         {
             // The long value is narrowed to int, so values beyond the int range wrap around.
             myLog.setLoglevel((int)level.get());
-            return global::bridenex.olcus.core.variables.OVoid.getVoid();
+            return OVoid.getVoid();
         }
-        public global::bridenex.olcus.core.variables.OVoid log(global::bridenex.olcus.core.variables.OInteger level, global::bridenex.olcus.core.variables.OString msg)
+        public OVoid log(OInteger level, OString msg)
         {
             myLog.log((int)level.get(), msg.get());
-            return global::bridenex.olcus.core.variables.OVoid.getVoid();
+            return OVoid.getVoid();
         }
-        public global::bridenex.olcus.core.variables.OVoid log(global::bridenex.olcus.core.variables.OString msg)
+        public OVoid log(OString msg)
         {
             // A message without a level is logged at info (4).
-            return this.log(new global::bridenex.olcus.core.variables.OInteger(4), msg);
+            return this.log(new OInteger(support.Logger.INFO), msg);
         }
         /// <summary>
         /// These level getters let scripts name levels instead of writing bare numbers; they must
         /// stay in step with the defaults used above.
         /// </summary>
-        public global::bridenex.olcus.core.variables.OInteger info()
+        public OInteger info()
         {
-            return new global::bridenex.olcus.core.variables.OInteger(4);
+            return new OInteger(support.Logger.INFO);
         }
-        public global::bridenex.olcus.core.variables.OInteger warning()
+        public OInteger warning()
         {
-            return new global::bridenex.olcus.core.variables.OInteger(3);
+            return new OInteger(support.Logger.WARNING);
         }
-        public global::bridenex.olcus.core.variables.OInteger error()
+        public OInteger error()
         {
-            return new global::bridenex.olcus.core.variables.OInteger(2);
+            return new OInteger(support.Logger.ERROR);
         }
-        public global::bridenex.olcus.core.variables.OInteger debug()
+        public OInteger debug()
         {
-            return new global::bridenex.olcus.core.variables.OInteger(5);
+            return new OInteger(support.Logger.DEBUG);
         }
-        public global::bridenex.olcus.core.variables.OInteger critical()
+        public OInteger critical()
         {
-            return new global::bridenex.olcus.core.variables.OInteger(1);
+            return new OInteger(support.Logger.CRITICAL);
         }
 
 

@@ -271,7 +271,7 @@ namespace bridenex.olcus.plugins {
         /// <summary>
         /// The cast to byte keeps only the low 8 bits; for example 300 is sent as 44.
         /// </summary>
-        public OVoid writeByte(OInteger by) { serialRoot.writeByte((int)(byte)by.get()); return OVoid.getVoid(); }
+        public OVoid writeByte(OInteger by) { serialRoot.writeByte((byte)by.get()); return OVoid.getVoid(); }
 
         public OVoid writeWord(OInteger word) { serialRoot.writeWord((int)word.get()); return OVoid.getVoid(); }
 

@@ -62,7 +62,7 @@ namespace bridenex.olcus.core.variables
 			}
 			else if (source is bridenex.olcus.core.Variables.OProperty)
 			{
-				set(((source as bridenex.olcus.core.Variables.OProperty).get() as bridenex.olcus.core.variables.OVariable));
+				set((source as bridenex.olcus.core.Variables.OProperty).get());
 			}
 			else
 				throw new Exception(type + " cannot be converted to " + this.GetType());

@@ -159,7 +159,7 @@ namespace bridenex.olcus.core.variables
 		public static OVariable converter(OVariable source, System.Type typ){
 			try {
                 // Any conversion error is replaced by a message naming both types.
-                return OVarConverter.@get().convert(source, typ);                
+                return OVarConverter.get().convert(source, typ);                
 			} catch (Exception) {
                 throw new Exception("Error converting " + source.GetType().Name + " to " + typ.Name);
 			}

@@ -99,7 +99,7 @@ namespace bridenex.olcus.core.commands {
                 OVariable lvar = OVariable.createByPlan(locVarP);
                 sls.addVariable(lvar);
                 if(idx<sub.getParamcount()){ // sub's declaration vars 
-                    OVariable prmVal = OVariable.converter((OVariable)prms[idx] , locVarP.getVarType());			
+                    OVariable prmVal = OVariable.converter(prms[idx] , locVarP.getVarType());			
                     lvar.set(prmVal);
                 }
             }

@@ -35,7 +35,7 @@ namespace bridenex.olcus.core.commands
 			OBoolean src = (OBoolean) tmpVar;
 
 			// Perform Working
-			nowTrue.set( (bool)!src.get() );
+			nowTrue.set( !src.get() );
 			
 		}	
     }

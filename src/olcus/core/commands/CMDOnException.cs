@@ -60,8 +60,7 @@ namespace bridenex.olcus.core.commands
             // The target's value is copied into a new OString, which supplies the label name.
             OString tgt = new OString();
             tgt.set(target.retrieveVariable(exec));
-            string trgt = tgt.get();
-            return trgt;
+            return tgt.get();
         }
 
         /// <summary>

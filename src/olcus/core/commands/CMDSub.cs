@@ -27,7 +27,7 @@ namespace bridenex.olcus.core.commands {
         }
 
         public int registerSubLocalVar(PlanSubLocal pln){
-            subLocalVarsPlan.Add(pln as Plan);
+            subLocalVarsPlan.Add(pln);
             // Returns the new variable's index in the sub's local list.
             return subLocalVarsPlan.Count-1;
         }

@@ -65,7 +65,7 @@ namespace bridenex.olcus.core.commands {
 				if (ccmd is CMDAssignment) {
 					CMDAssignment a = (CMDAssignment)ccmd;
 					if (a.dest is PlanGlobal) {
-						bridenex.support.Logger.get().log(3, "The global Variable '" + a.dest.getName() + "' in line " + ccmd.lineno + " is accessed from a subroutine that handles an event. Events are executed in an asynchronus manner, concurring writes to the variable might result in unexpected behaviour. Please make sure this is intentional.");
+						bridenex.support.Logger.get().log(bridenex.support.Logger.WARNING, "The global Variable '" + a.dest.getName() + "' in line " + ccmd.lineno + " is accessed from a subroutine that handles an event. Events are executed in an asynchronus manner, concurring writes to the variable might result in unexpected behaviour. Please make sure this is intentional.");
 					}
 				}
 			}

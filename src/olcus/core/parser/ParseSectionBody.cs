@@ -79,7 +79,7 @@ namespace bridenex.olcus.core.parser
         private void checkForReturn(Command startcmd,int idx, int ifignore, bool returnFound,Object flex)
         {
             if(!returnFound)
-                Logger.get().log(3,"No final return Statement found in sub:"+startcmd.line+" in line "+startcmd.lineno);
+                Logger.get().log(Logger.WARNING,"No final return Statement found in sub:"+startcmd.line+" in line "+startcmd.lineno);
         }
         /// <summary>
         /// Scans forward from the sub's code position until an End at nesting depth zero or a

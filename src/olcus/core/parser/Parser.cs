@@ -74,7 +74,7 @@ namespace bridenex.olcus.core.parser
 
             // Section plugins must be registered before the first parseLine, because checkSection
             // can only switch to keywords already in the table.
-            List<ParseSectionPlugin> ss = PluginManager.@get().getParserSectionPlugins();
+            List<ParseSectionPlugin> ss = PluginManager.get().getParserSectionPlugins();
             foreach (ParseSectionPlugin p in ss)
                 addSectionPlugin(p);
 
@@ -151,7 +151,7 @@ namespace bridenex.olcus.core.parser
                     // is only logged so the original exception still reaches the caller.
                     prog.destroy();
                 } catch (Exception e2) {
-                    Logger.@get().log(1, e2.Message);
+                    Logger.get().log(Logger.CRITICAL, e2.Message);
                 }
 
                 throw e1;
@@ -408,12 +408,12 @@ namespace bridenex.olcus.core.parser
         /// </summary>
         public void setUnsafe() {
             unSafeMode = true;
-            log.log(1, "-------------------------------------------------------------------");
-            log.log(1, "############# Olcus.Net is entering unsafe mode. ##################");
-            log.log(1, "-------------------------------------------------------------------");
-            log.log(1, "Olcus will behave normally, and allow the use of unsigned plugins.");
-            log.log(1, "There will be no support for Olcus.net running in unsafe mode.");
-            log.log(1, "-------------------------------------------------------------------");
+            log.log(Logger.CRITICAL, "-------------------------------------------------------------------");
+            log.log(Logger.CRITICAL, "############# Olcus.Net is entering unsafe mode. ##################");
+            log.log(Logger.CRITICAL, "-------------------------------------------------------------------");
+            log.log(Logger.CRITICAL, "Olcus will behave normally, and allow the use of unsigned plugins.");
+            log.log(Logger.CRITICAL, "There will be no support for Olcus.net running in unsafe mode.");
+            log.log(Logger.CRITICAL, "-------------------------------------------------------------------");
            
         }
 

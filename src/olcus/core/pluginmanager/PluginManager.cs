@@ -232,10 +232,10 @@ namespace bridenex.olcus.core.pluginmanager
         private List<Type> findPlugins(Type filterType)
         {
             List<Type> all = new List<Type>();
-            Assembly asss = Assembly.GetAssembly(GetType());
+            Assembly ownAssembly = Assembly.GetAssembly(GetType());
             // Own assembly first, then plugin DLLs; because lookups take the first match, built-in
             // plugins win over equally named external ones.
-            all.AddRange(ClsTools.extractFromAssembly(asss, filterType));
+            all.AddRange(ClsTools.extractFromAssembly(ownAssembly, filterType));
             all.AddRange(findDLLs(getSearchSpace(), filterType));
             return all;
         }
@@ -279,7 +279,7 @@ namespace bridenex.olcus.core.pluginmanager
             catch (Exception ex)
             {
                 // Errors are logged and the methods collected so far are still returned.
-                Logger.get().log(3, "Error fetching usable methods from plugin " + typ.FullName + ":" + ex.Message);
+                Logger.get().log(Logger.WARNING, "Error fetching usable methods from plugin " + typ.FullName + ":" + ex.Message);
             }
             return ret;
         }
@@ -297,7 +297,7 @@ namespace bridenex.olcus.core.pluginmanager
             }
             catch (Exception ex)
             {
-                Logger.get().log(3, "Error fetching usable properties from plugin " + typ.FullName + ":" + ex.Message);
+                Logger.get().log(Logger.WARNING, "Error fetching usable properties from plugin " + typ.FullName + ":" + ex.Message);
             }
             return ret;
         }

@@ -157,8 +157,8 @@ namespace bridenex.olcus.core.plugins.ActiviScope {
 			this.prepareParam(alle);
 			ActAllMotionInt alle2 = new ActAllMotionInt();
 			this.prepareParam(alle2);
-			alle.sample = (bridenex.olcus.core.variables.OString) new OString(this.getSample());
-			alle2.sample = (bridenex.olcus.core.variables.OInteger) new OInteger(this.getSampleInt());
+			alle.sample = new OString(this.getSample());
+			alle2.sample = new OInteger(this.getSampleInt());
 			this.parent.evtAllMotion.raise(alle);
 			this.parent.evtAllMotionInt.raise(alle2);
 			// When there is no earlier sample, only the all-motion events go out. So the very
@@ -188,8 +188,8 @@ namespace bridenex.olcus.core.plugins.ActiviScope {
 			bool nstate = (newstate != 0);
 			ActMotion motevt = new ActMotion();
 			this.prepareParam(motevt);
-			motevt.sensorNr = (bridenex.olcus.core.variables.OInteger) new OInteger(index);
-			motevt.sensorstate = (bridenex.olcus.core.variables.OBoolean) new OBoolean((newstate != 0));
+			motevt.sensorNr = new OInteger(index);
+			motevt.sensorstate = new OBoolean((newstate != 0));
 			this.parent.evtMotion.raise(motevt);
 			// The display is optional. The event above is raised even when no display is attached.
 			if((this.parent.disp != null)) this.parent.disp.signal(this.getTimeStamp(), index, nstate);
@@ -208,7 +208,7 @@ namespace bridenex.olcus.core.plugins.ActiviScope {
 		public override void raiseEvent() {
 			ActPause bevt = new ActPause();
 			this.prepareParam(bevt);
-			bevt.active = (bridenex.olcus.core.variables.OBoolean) new OBoolean((this.data[4] == 1));
+			bevt.active = new OBoolean((this.data[4] == 1));
 			this.parent.evtPauseStatus.raise(bevt);
 		}
 
@@ -232,10 +232,10 @@ namespace bridenex.olcus.core.plugins.ActiviScope {
 		public override void raiseEvent() {
 			ActFilter fev = new ActFilter();
 			this.prepareParam(fev);
-			fev.filterstatus = (bridenex.olcus.core.variables.OString) new OString(this.getFilter());
+			fev.filterstatus = new OString(this.getFilter());
 			ActFilterInt fev2 = new ActFilterInt();
 			this.prepareParam(fev2);
-			fev2.filterstatus = (bridenex.olcus.core.variables.OInteger) new OInteger(this.getFilterInt());
+			fev2.filterstatus = new OInteger(this.getFilterInt());
 			// Both events are built before either is raised, so handlers of the text event and the
 			// integer event see the same value.
 			this.parent.evtFilter.raise(fev);

@@ -31,7 +31,7 @@ namespace bridenex.olcus.core.plugins.ActiviScope
 
             // Sets the event parameter first, then passes the same timestamp and temperature to
             // the display.
-            player.tempvalue=new bridenex.olcus.core.variables.OInteger((long)getTemp());
+            player.tempvalue=new bridenex.olcus.core.variables.OInteger(getTemp());
             parent.evtTemp.raise(player);
             if (parent.disp != null) parent.disp.signalTemp(getTimeStamp(), getTemp());
         }
