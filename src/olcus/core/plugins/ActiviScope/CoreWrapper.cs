@@ -164,21 +164,19 @@ namespace bridenex.olcus.core.plugins.ActiviScope {
 			// When there is no earlier sample, only the all-motion events go out. So the very
 			// first sample never raises single-sensor events.
 			MSGSample last = (MSGSample) this.parent.getLastMessageType(typeof(MSGSample));
-			if((last == null)) return;
+			if(last == null) return;
 			uint laststate = last.getSampleInt();
 			uint thisstate = this.getSampleInt();
 			// The mask walks bit 0 to bit 31, and bit i maps to sensor i. Example: last = 0x5 and
 			// this = 0x4. Only bit 0 differs, so only sensor 0 is raised, with state false.
 			uint testbit = 1;
+			for(int sensIndex = 0; sensIndex < 32; sensIndex++)
 			{
-				int sensIndex;
-				for(sensIndex = 0;(sensIndex < 32);sensIndex++)
-				{
-					uint lastValBit = (laststate & testbit);
-					uint thisValBit = (thisstate & testbit);
-					if((lastValBit != thisValBit)) this.raiseSingleMotionEvent(sensIndex, thisValBit);
-					testbit <<= 1;
-				}	}
+				uint lastValBit = laststate & testbit;
+				uint thisValBit = thisstate & testbit;
+				if(lastValBit != thisValBit) this.raiseSingleMotionEvent(sensIndex, thisValBit);
+				testbit <<= 1;
+			}
 		}
 
 		/// <summary>
@@ -189,10 +187,10 @@ namespace bridenex.olcus.core.plugins.ActiviScope {
 			ActMotion motevt = new ActMotion();
 			this.prepareParam(motevt);
 			motevt.sensorNr = new OInteger(index);
-			motevt.sensorstate = new OBoolean((newstate != 0));
+			motevt.sensorstate = new OBoolean(nstate);
 			this.parent.evtMotion.raise(motevt);
 			// The display is optional. The event above is raised even when no display is attached.
-			if((this.parent.disp != null)) this.parent.disp.signal(this.getTimeStamp(), index, nstate);
+			if(this.parent.disp != null) this.parent.disp.signal(this.getTimeStamp(), index, nstate);
 		}
 
 	}
@@ -208,7 +206,7 @@ namespace bridenex.olcus.core.plugins.ActiviScope {
 		public override void raiseEvent() {
 			ActPause bevt = new ActPause();
 			this.prepareParam(bevt);
-			bevt.active = new OBoolean((this.data[4] == 1));
+			bevt.active = new OBoolean(this.data[4] == 1);
 			this.parent.evtPauseStatus.raise(bevt);
 		}
 
@@ -254,24 +252,24 @@ namespace System.ComponentModel {
 	/// </summary>
 	public class OArrayTypeConverter : TypeConverter {
 		public override bool CanConvertFrom(System.ComponentModel.ITypeDescriptorContext context,  Type sourceType) {
-			if((sourceType == typeof(string[]))) return true;
+			if(sourceType == typeof(string[])) return true;
 			return base.CanConvertFrom(context, sourceType);
 		}
 
 		public override bool CanConvertTo(System.ComponentModel.ITypeDescriptorContext context,  Type destinationType) {
-			if((destinationType == typeof(string[]))) return true;
+			if(destinationType == typeof(string[])) return true;
 			return base.CanConvertTo(context, destinationType);
 		}
 
 		public override object ConvertFrom(System.ComponentModel.ITypeDescriptorContext context,  System.Globalization.CultureInfo culture,  object value) {
-			if((value is string[])) {
+			if(value is string[]) {
 			}
 			return base.ConvertFrom(context, culture, value);
 		}
 
 		public override object ConvertTo(System.ComponentModel.ITypeDescriptorContext context,  System.Globalization.CultureInfo culture,  object value,  Type destinationType) {
-			if((value is bridenex.olcus.core.variables.OArray)) {
-				if((destinationType == typeof(string[]))) {
+			if(value is bridenex.olcus.core.variables.OArray) {
+				if(destinationType == typeof(string[])) {
 					List<string> str = new List<string>();
 					bridenex.olcus.core.variables.OArray ostr = (value as bridenex.olcus.core.variables.OArray);
 					foreach (bridenex.olcus.core.variables.OVariable v in ostr.get().Values) str.Add(v.getValueAsString());
@@ -295,7 +293,7 @@ namespace bridenex.olcus.core.DocumentationTools {
 		protected string getHelpForProperty(string prefix,  System.Reflection.PropertyInfo prop) {
 			StringBuilder ret = new StringBuilder();
 			XmlNode propConfig = this.getPropertyData(prop);
-			ret.AppendLine((prefix + ("  - " + (prop.Name + (":" + bridenex.olcus.core.variables.OVariable.getVariableName(prop.PropertyType))))));
+			ret.AppendLine(prefix + "  - " + prop.Name + ":" + bridenex.olcus.core.variables.OVariable.getVariableName(prop.PropertyType));
 			XmlNodeList properties = propConfig.ChildNodes;
 			this.xmlNodesToString(ret, prefix, properties);
 			return ret.ToString();
@@ -308,19 +306,19 @@ namespace bridenex.olcus.core.DocumentationTools {
 		/// </summary>
 		protected void xmlNodesToString(StringBuilder sb,  string prefix,  XmlNodeList nodes) {
 			foreach (XmlNode node  in nodes) {
-				if(("summary".Equals(node.Name.ToLower()))) {
-					sb.AppendLine((prefix + ("    Summary:" + this.filterWhiteSpace(node.InnerText))));
+				if("summary".Equals(node.Name.ToLower())) {
+					sb.AppendLine(prefix + "    Summary:" + this.filterWhiteSpace(node.InnerText));
 				}
 				else {
-					if(("param".Equals(node.Name.ToLower()))) {
-						sb.AppendLine(((((prefix + "    Parameter '" + node.Attributes["name"].Value) + "' : ") + this.filterWhiteSpace(node.InnerText))));
+					if("param".Equals(node.Name.ToLower())) {
+						sb.AppendLine(prefix + "    Parameter '" + node.Attributes["name"].Value + "' : " + this.filterWhiteSpace(node.InnerText));
 					}
 					else {
-						if(("eparam".Equals(node.Name.ToLower()))) {
-							sb.AppendLine(((((((prefix + ("    " + node.Attributes["name"].Value)) + "(" + node.Attributes["type"].Value) + ") : ") + this.filterWhiteSpace(node.InnerText)))));
+						if("eparam".Equals(node.Name.ToLower())) {
+							sb.AppendLine(prefix + "    " + node.Attributes["name"].Value + "(" + node.Attributes["type"].Value + ") : " + this.filterWhiteSpace(node.InnerText));
 						}
 						else {
-							sb.AppendLine(((prefix + (node.Name + ": ")) + this.filterWhiteSpace(node.InnerText)));
+							sb.AppendLine(prefix + node.Name + ": " + this.filterWhiteSpace(node.InnerText));
 						}
 					}
 				}
@@ -331,7 +329,7 @@ namespace bridenex.olcus.core.DocumentationTools {
 			// No fallback here: if no documentation is found for the method, reading its child
 			// nodes fails.
 			XmlNode methConfig = this.getMethodData(meth);
-			ret.AppendLine(("  - " + (meth.Name + ("(" + BodyParserFunctions.methodTypesToString(meth)) + ")")));
+			ret.AppendLine("  - " + meth.Name + "(" + BodyParserFunctions.methodTypesToString(meth) + ")");
 			XmlNodeList properties = methConfig.ChildNodes;
 			this.xmlNodesToString(ret, prefix, properties);
 			return ret.ToString();
@@ -343,7 +341,7 @@ namespace bridenex.olcus.core.DocumentationTools {
 		public string getHelpForEvent(string prefix,  bridenex.olcus.plugins.Event evt,  bool includename) {
 			StringBuilder ret = new StringBuilder();
 			XmlNode evtConfig = this.getEventData(evt);
-			if(includename) ret.AppendLine(((prefix + "  - ") + evt.getName()));
+			if(includename) ret.AppendLine(prefix + "  - " + evt.getName());
 			XmlNodeList properties = evtConfig.ChildNodes;
 			this.xmlNodesToString(ret, prefix, properties);
 			return ret.ToString();
@@ -374,42 +372,30 @@ namespace bridenex.olcus.core.DocumentationTools {
 		/// </summary>
 		public override string getFullHelp(Type typ) {
 			StringBuilder ret = new StringBuilder();
-			ret.Append(("Plugin " + (typ.Name + (" Version: " + PluginManager.getPluginVersion(typ)))));
+			ret.Append("Plugin " + typ.Name + " Version: " + PluginManager.getPluginVersion(typ));
 			ret.AppendLine();
 			ret.AppendLine(this.getHelpForType(typ));
 			ret.AppendLine();
 			ret.AppendLine();
 			ret.AppendLine("Properties:");
+			foreach (PropertyInfo pi in PluginManager.getUsableProperties(typ))
 			{
-				List<PropertyInfo>.Enumerator pi_enumerator = PluginManager.getUsableProperties(typ).GetEnumerator();
-				while(pi_enumerator.MoveNext())
-				{
-					PropertyInfo pi = pi_enumerator.Current;
-					ret.Append(this.getHelpForProperty("", pi));
-					ret.AppendLine();
-				}
+				ret.Append(this.getHelpForProperty("", pi));
+				ret.AppendLine();
 			}
 			ret.AppendLine("Methods:");
+			foreach (System.Reflection.MethodInfo mi in PluginManager.getUsableMethods(typ))
 			{
-				List<System.Reflection.MethodInfo>.Enumerator mi_enumerator = PluginManager.getUsableMethods(typ).GetEnumerator();
-				while(mi_enumerator.MoveNext())
-				{
-					System.Reflection.MethodInfo mi = mi_enumerator.Current;
-					ret.Append(this.getHelpForMethod("", mi));
-					ret.AppendLine();
-				}
+				ret.Append(this.getHelpForMethod("", mi));
+				ret.AppendLine();
 			}
 			List<bridenex.olcus.plugins.Event> events = PluginManager.getEvents(typ);
-			if((events.Count > 0)) {
+			if(events.Count > 0) {
 				ret.AppendLine("Events:");
+				foreach (bridenex.olcus.plugins.Event evt in events)
 				{
-					List<bridenex.olcus.plugins.Event>.Enumerator evt_enumerator = events.GetEnumerator();
-					while(evt_enumerator.MoveNext())
-					{
-						bridenex.olcus.plugins.Event evt = evt_enumerator.Current;
-						ret.Append(this.getHelpForEvent("", evt));
-						ret.AppendLine();
-					}
+					ret.Append(this.getHelpForEvent("", evt));
+					ret.AppendLine();
 				}
 			}
 			ret.AppendLine();
@@ -436,7 +422,7 @@ namespace bridenex.olcus.core.DocumentationTools {
 		/// </summary>
 		public override void saveReference(string filename) {
 			StringBuilder sb = new StringBuilder();
-			sb.Append(("Olcus " + (Maintenance.get().getVersion() + " Plugin Reference Manual")));
+			sb.Append("Olcus " + Maintenance.get().getVersion() + " Plugin Reference Manual");
 			sb.AppendLine();
 			sb.AppendLine();
 			foreach (Type typ  in PluginManager.get().getFunctionPlugins()){
