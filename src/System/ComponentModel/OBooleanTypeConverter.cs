@@ -9,8 +9,6 @@ namespace System.ComponentModel {
 			System.Diagnostics.Debug.WriteLine("CanConvertFrom" + sourceType.Name);
 			if (sourceType == typeof(bool))
 				return true;
-			if (sourceType == typeof(bool))
-				return true;
 			if (sourceType == typeof(string))
 				return true;
 			if (sourceType == typeof(bridenex.olcus.core.variables.OBoolean))
@@ -19,8 +17,6 @@ namespace System.ComponentModel {
 		}
 		public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType) {
 			System.Diagnostics.Debug.WriteLine("CanConvertTo" + destinationType.Name);
-			if (destinationType == typeof(bool))
-				return true;
 			if (destinationType == typeof(bool))
 				return true;
 			if (destinationType == typeof(string))
@@ -33,10 +29,6 @@ namespace System.ComponentModel {
 			System.Diagnostics.Debug.WriteLine("convertFrom" + value.GetType().Name);
 			if (value is bool)
 				return new bridenex.olcus.core.variables.OBoolean((bool)value);
-			if (value is bool)
-				return new bridenex.olcus.core.variables.OBoolean((bool)value);
-			if (value is string)
-				return new bridenex.olcus.core.variables.OBoolean(value.ToString().ToLower().Equals("true"));
 			if (value is string)
 				return new bridenex.olcus.core.variables.OBoolean(value.ToString().ToLower().Equals("true"));
 																	
@@ -48,8 +40,6 @@ namespace System.ComponentModel {
 			// BooleanConverter.
 			if (!(value is bridenex.olcus.core.variables.OBoolean))
 				return base.ConvertTo(context, culture, value, destinationType);
-			if (destinationType == typeof(bool))
-				return ((bridenex.olcus.core.variables.OBoolean) value).get();
 			if (destinationType == typeof(bool))
 				return ((bridenex.olcus.core.variables.OBoolean) value).get();
 			if (destinationType == typeof(string))
@@ -71,8 +61,7 @@ namespace System.ComponentModel {
         new bridenex.olcus.core.variables.OBoolean(true),
         new bridenex.olcus.core.variables.OBoolean(false)
 		};
-		TypeConverter.StandardValuesCollection svc = new TypeConverter.StandardValuesCollection(vals);
-		return svc;
+		return new TypeConverter.StandardValuesCollection(vals);
 		}
 	}
 }

@@ -20,9 +20,7 @@ namespace bridenex.olcus.plugins {
             // range.get() is cast to int; Random.Next throws for a negative max, and a max of 0
             // returns 0.
             int max = (int)range.get();
-            int rndm = rnd.Next(max);
-            OInteger ret = new OInteger(rndm);
-            return ret;
+            return new OInteger(rnd.Next(max));
         }
 
         /** returns the maximum value for 32 bit integers. */

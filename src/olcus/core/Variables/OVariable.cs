@@ -105,9 +105,7 @@ namespace bridenex.olcus.core.variables
             if (!typeof(OVariable).IsAssignableFrom(typ))
                 throw new Exception("CreateByType can only accept types inherited from oVariable.");
 
-            object instance = instanceClass(typ);
-            OVariable outp = (OVariable)instance;
-            return outp;
+            return (OVariable)instanceClass(typ);
         }
 
 		/// <summary>

@@ -220,13 +220,12 @@ namespace bridenex.olcus.core.pluginmanager
         }
         public static ConstructorInfo getConstructor(Type typ, Type[] types)
         {
-            ConstructorInfo ci = typ.GetConstructor(
+            return typ.GetConstructor(
                     BindingFlags.Instance | BindingFlags.Public,
                     null,
                     CallingConventions.HasThis,
                     types,
                     null);
-            return ci;
         }
 
         private List<Type> findPlugins(Type filterType)
