@@ -34,30 +34,26 @@ namespace bridenex.support
 			
 			int parencnt =0;
 			bool inquote = false;
-			bool skipchar = false;
 			int cnt = -1;
 			
 			if (startIndex>-1) {
 				for (int i= startIndex; (i<toSearch.Length) && (cnt==-1); i++) {
-					if (!inquote && !skipchar && (parencnt==0))
+					if (!inquote && (parencnt==0))
 						if (!((i+toFind.Length)>toSearch.Length))
 							if (toSearch.Substring(i,toFind.Length).Equals(toFind))
 								cnt=i;
-					if (!skipchar) {
-						if (parencnt==0)
-							//quote toggle
-							if (toSearch[i]==Convert.ToChar("\""))
-								inquote = !inquote;
-						if (!inquote) {
-							//paren++
-							if (toSearch[i]==Convert.ToChar("(")) { 
-								if (!"(".Equals(toFind)) parencnt++;
-							}
-							//paren--
-							if (toSearch[i]==Convert.ToChar(")")) if (parencnt>0) parencnt--;
+					if (parencnt==0)
+						//quote toggle
+						if (toSearch[i]==Convert.ToChar("\""))
+							inquote = !inquote;
+					if (!inquote) {
+						//paren++
+						if (toSearch[i]==Convert.ToChar("(")) { 
+							if (!"(".Equals(toFind)) parencnt++;
 						}
+						//paren--
+						if (toSearch[i]==Convert.ToChar(")")) if (parencnt>0) parencnt--;
 					}
-					skipchar=false;
 					
 					//check if we have an escape character
 					if (toSearch[i]==Convert.ToChar(@"\")) {
