@@ -44,19 +44,19 @@ namespace bridenex.support
 								cnt=i;
 					if (parencnt==0)
 						//quote toggle
-						if (toSearch[i]==Convert.ToChar("\""))
+						if (toSearch[i]=='"')
 							inquote = !inquote;
 					if (!inquote) {
 						//paren++
-						if (toSearch[i]==Convert.ToChar("(")) { 
+						if (toSearch[i]=='(') { 
 							if (!"(".Equals(toFind)) parencnt++;
 						}
 						//paren--
-						if (toSearch[i]==Convert.ToChar(")")) if (parencnt>0) parencnt--;
+						if (toSearch[i]==')') if (parencnt>0) parencnt--;
 					}
 					
 					//check if we have an escape character
-					if (toSearch[i]==Convert.ToChar(@"\")) {
+					if (toSearch[i]=='\\') {
 						//inc i because we also have to skip the next character
 						i++;
 					}
@@ -87,20 +87,20 @@ namespace bridenex.support
 					if (!skipchar) {
 						if (parencnt==0)
 							//quote toggle
-							if (toSearch[i]==Convert.ToChar("\""))
+							if (toSearch[i]=='"')
 								inquote = !inquote;
 						if (!inquote) {
 							//paren++
 							if ((!toFind.Equals("("))) {
-								if (toSearch[i]==Convert.ToChar("(")) { parencnt++; skipchar=true;}
+								if (toSearch[i]=='(') { parencnt++; skipchar=true;}
 								//paren--
-								if (toSearch[i]==Convert.ToChar(")")) if (parencnt>0) {parencnt--;skipchar=true;}
+								if (toSearch[i]==')') if (parencnt>0) {parencnt--;skipchar=true;}
 							}
 						}
 					}
 
 					//check if we have an escape character
-					if (toSearch[i]==Convert.ToChar(@"\")) {
+					if (toSearch[i]=='\\') {
 						//inc i because we also have to skip the next character
 						skipchar=true;
 						i++;
