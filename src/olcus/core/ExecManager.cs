@@ -210,7 +210,7 @@ namespace bridenex.olcus.core
         public void createBreakPointForLine(string strName, int lineno) {
             // Breakpoints made here use type 1 and -1 for the unused last field; removeBreakPoint
             // looks them up with the same -1.
-            Breakpoint b = new Breakpoint(1, strName, lineno, -1);
+            Breakpoint b = new Breakpoint(Breakpoint.byLine, strName, lineno, -1);
             lock (breakpoints)
                 breakpoints.Add(b);
         }
